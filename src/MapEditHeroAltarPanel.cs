@@ -1,0 +1,67 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+
+/// <summary>
+/// Links the selected altar or clan castle to one hero in the grid through the map object's
+/// metadata.
+/// </summary>
+public class MapEditHeroAltarPanel : MonoBehaviour {
+	public MapEditHeroGrid heroGrid;
+	
+	// Use this for initialization
+	void Start () {
+	
+	}
+	
+	public void UpdateSelection()
+	{
+		if (heroGrid != null) {
+			if (GridObject.HasSelection) {
+				GridObject obj = GridObject.GetSelection () [0];
+				if (obj.mapObject.metadata.ContainsKey ("heroId")) {
+					string id = obj.mapObject.metadata ["heroId"];
+					if (heroGrid.toggleDict.ContainsKey (id)) {
+						MapEditHeroToggle heroToggle = heroGrid.toggleDict [id];
+						int level = 1;
+						// A heroLevel entry that is missing or can't be parsed falls back to level
+						// 1.
+						if(obj.mapObject.metadata.ContainsKey ("heroLevel")&& !int.TryParse (obj.mapObject.metadata ["heroLevel"], out level)){
+							level = 1;
+						}
+						heroToggle.level = level;
+						// Other toggles are left as they are, so earlier checks stay unless the
+						// UIToggle group clears them.
+						heroToggle.toggle.value = true;
+					}
+				}else {
+					foreach(KeyValuePair<string, MapEditHeroToggle> pair in heroGrid.toggleDict){
+						pair.Value.toggle.value = false;
+					}
+				}
+			}
+		}
+	}
+	
+	public void HeroToggled(UIToggle toggle) {
+		MapEditHeroToggle heroToggle = toggle.GetComponent<MapEditHeroToggle> ();
+		// Only a toggle switching on writes metadata. Switching off leaves the stored heroId in
+		// place.
+		if (toggle.value && heroToggle != null) {
+			if (GridObject.HasSelection) {
+				GridObject obj = GridObject.GetSelection () [0];
+				obj.mapObject.metadata ["heroId"] = heroToggle.hero.characterId;
+				obj.mapObject.metadata ["heroLevel"] = heroToggle.hero.level.ToString();
+                if (obj.GetComponent<HeroAltar>() != null) {
+                    HeroAltar altar = obj.GetComponent<HeroAltar>();
+                    altar.OnSelectedHero();
+                } else {
+                    // Any selection that is not an altar is assumed to be a clan castle. For other
+                    // objects this throws.
+                    OBREZA.ClanCastle cc = obj.GetComponent<OBREZA.ClanCastle>();
+                    cc.OnSelectedHero();
+                }
+			}
+		}
+	}
+}
