@@ -1,0 +1,254 @@
+// The Player's command interpreter: each typed line drives the engine stand-in, the scene objects or
+// the backend stand-in, and prints what it shows. Errors are printed and the next line goes on.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+namespace Player
+{
+	public class Shell
+	{
+		readonly TextWriter output;
+
+		public Shell(TextWriter output)
+		{
+			this.output = output;
+		}
+
+		/// <summary>Registers the scenes and prefabs and loads LoadingGui, as the game starts.</summary>
+		public void Start()
+		{
+			Scenes.Register();
+			Application.LoadLevel("LoadingGui");
+			Host.Step(1);
+		}
+
+		public void Execute(string line)
+		{
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#"))
+				return;
+			string[] words = Split(line);
+			try
+			{
+				Run(words[0], words.Skip(1).ToArray(), line);
+			}
+			catch (Exception e)
+			{
+				if (e is TargetInvocationException && e.InnerException != null)
+					e = e.InnerException;
+				output.WriteLine("error: " + e.Message);
+			}
+			output.Flush();
+		}
+
+		void Run(string command, string[] args, string line)
+		{
+			switch (command)
+			{
+				case "frames": Host.Step(int.Parse(args[0])); break;
+				case "seconds": Host.RunSeconds(float.Parse(args[0], CultureInfo.InvariantCulture)); break;
+				case "load": Application.LoadLevel(args[0]); Host.Step(1); break;
+				case "call": Call(Find(args[0]), args[1], args.Skip(2).ToArray()); break;
+				case "set": Set(Find(args[0]), Rest(line, 2)); break;
+				case "show": Show(Find(args[0]).transform, 0); break;
+				case "get": output.WriteLine(Format(Get(args[0]))); break;
+				case "reply": GameSparks.Backend.Reply(args[0], Rest(line, 2)); break;
+				case "fail": GameSparks.Backend.Fail(args[0], Rest(line, 2)); break;
+				case "push": GameSparks.Backend.Push(Rest(line, 1)); break;
+				case "server": GameSparks.Backend.Up = args[0] == "up"; break;
+				case "sent": foreach (string s in GameSparks.Backend.TakeSent()) output.WriteLine(s); break;
+				default: throw new ArgumentException("unknown command " + command);
+			}
+		}
+
+		static string[] Split(string line)
+		{
+			var words = new List<string>();
+			var word = new StringBuilder();
+			bool quoted = false;
+			foreach (char c in line)
+			{
+				if (c == '"') { quoted = !quoted; continue; }
+				if (char.IsWhiteSpace(c) && !quoted)
+				{
+					if (word.Length > 0) { words.Add(word.ToString()); word.Clear(); }
+					continue;
+				}
+				word.Append(c);
+			}
+			if (word.Length > 0)
+				words.Add(word.ToString());
+			return words.ToArray();
+		}
+
+		/// <summary>The line after its first n words, as typed (JSON and text keep their spaces).</summary>
+		static string Rest(string line, int n)
+		{
+			string rest = line;
+			for (int i = 0; i < n; i++)
+			{
+				rest = rest.TrimStart();
+				int space = rest.IndexOfAny(new[] { ' ', '\t' });
+				rest = space < 0 ? "" : rest.Substring(space);
+			}
+			rest = rest.Trim();
+			return rest.Length > 1 && rest[0] == '"' && rest[rest.Length - 1] == '"' ? rest.Substring(1, rest.Length - 2) : rest;
+		}
+
+		static GameObject Find(string path)
+		{
+			GameObject found = GameObject.Find(path);
+			if (found == null)
+				throw new ArgumentException("no object " + path);
+			return found;
+		}
+
+		/// <summary>What a tap does: the named method of a component on the object, as a button or NGUI message would call it.</summary>
+		public static object Call(GameObject target, string method, string[] args)
+		{
+			foreach (MonoBehaviour component in target.GetComponents<MonoBehaviour>())
+			{
+				for (Type type = component.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+				{
+					foreach (MethodInfo info in type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					{
+						ParameterInfo[] parameters = info.GetParameters();
+						if (info.Name != method || parameters.Length != args.Length)
+							continue;
+						object[] values = new object[args.Length];
+						for (int i = 0; i < args.Length; i++)
+							values[i] = Convert(args[i], parameters[i].ParameterType);
+						object result = info.Invoke(component, values);
+						if (result is IEnumerator routine)
+							component.StartCoroutine(routine);
+						return result;
+					}
+				}
+			}
+			throw new ArgumentException("no method " + method + " with " + args.Length + " arguments on " + target.name);
+		}
+
+		static object Convert(string text, Type type)
+		{
+			if (type == typeof(string)) return text;
+			if (type == typeof(bool)) return bool.Parse(text);
+			if (type.IsEnum) return Enum.Parse(type, text);
+			if (type == typeof(GameObject)) return Find(text);
+			if (typeof(Component).IsAssignableFrom(type)) return Find(text).GetComponent(type);
+			return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>Types into the input, picks in the popup list or switches the toggle on the object.</summary>
+		static void Set(GameObject target, string value)
+		{
+			foreach (Component component in target.GetComponents<Component>())
+			{
+				PropertyInfo property = component.GetType().GetProperty("value");
+				FieldInfo field = property == null ? component.GetType().GetField("value") : null;
+				Type type = property != null ? property.PropertyType : field?.FieldType;
+				if (type == null)
+					continue;
+				object converted = Convert(value, type);
+				if (property != null) property.SetValue(component, converted); else field.SetValue(component, converted);
+				return;
+			}
+			throw new ArgumentException(target.name + " takes no value");
+		}
+
+		static readonly string[] shown = { "text", "spriteName", "alpha", "value", "isEnabled" };
+
+		/// <summary>The object and its children as the screen would show them.</summary>
+		void Show(Transform node, int depth)
+		{
+			var line = new StringBuilder(new string(' ', depth * 2)).Append(node.name);
+			if (!node.gameObject.activeSelf)
+				line.Append(" (inactive)");
+			foreach (Component component in node.GetComponents<Component>())
+			{
+				if (component is Transform) continue;
+				Type type = component.GetType();
+				var values = new List<string>();
+				foreach (string name in shown)
+				{
+					PropertyInfo property = type.GetProperty(name);
+					FieldInfo field = property == null ? type.GetField(name) : null;
+					if (property == null && field == null) continue;
+					object value = property != null ? property.GetValue(component) : field.GetValue(component);
+					values.Add(name + "=" + Format(value));
+				}
+				if (values.Count > 0)
+					line.Append(" [").Append(type.Name).Append(' ').Append(string.Join(" ", values)).Append(']');
+			}
+			output.WriteLine(line);
+			foreach (Transform child in node)
+				Show(child, depth + 1);
+		}
+
+		/// <summary>TYPE.MEMBER[.MEMBER ...]: a static member of a game or stand-in type, then members of its value.</summary>
+		public static object Get(string path)
+		{
+			string[] parts = path.Split('.');
+			for (int n = parts.Length - 1; n >= 1; n--)
+			{
+				Type type = FindType(string.Join(".", parts.Take(n)));
+				if (type == null) continue;
+				object value = Member(type, null, parts[n]);
+				for (int i = n + 1; i < parts.Length; i++)
+					value = value == null ? throw new NullReferenceException(string.Join(".", parts.Take(i)) + " is null") : Member(value.GetType(), value, parts[i]);
+				return value;
+			}
+			throw new ArgumentException("no type in " + path);
+		}
+
+		static Type FindType(string name)
+		{
+			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type type = assembly.GetType(name);
+				if (type != null) return type;
+			}
+			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+				foreach (string space in new[] { "UnityEngine.", "OBREZA.", "GameSparks.", "GameSparks.Core." })
+				{
+					Type type = assembly.GetType(space + name);
+					if (type != null) return type;
+				}
+			return null;
+		}
+
+		static object Member(Type type, object target, string name)
+		{
+			const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.FlattenHierarchy;
+			if (target is IList list && int.TryParse(name, out int index)) return list[index];
+			if (target is IDictionary dictionary) return dictionary[name];
+			PropertyInfo property = type.GetProperty(name, flags);
+			if (property != null) return property.GetValue(target);
+			FieldInfo field = type.GetField(name, flags);
+			if (field != null) return field.GetValue(target);
+			MethodInfo method = type.GetMethod(name, flags, null, Type.EmptyTypes, null);
+			if (method != null) return method.Invoke(target, null);
+			throw new ArgumentException(type.Name + " has no " + name);
+		}
+
+		static string Format(object value)
+		{
+			if (value == null) return "null";
+			if (value is string s) return s;
+			if (value.GetType().Namespace == "SimpleJSON") return value.ToString();
+			if (value is float f) return f.ToString(CultureInfo.InvariantCulture);
+			if (value is double d) return d.ToString(CultureInfo.InvariantCulture);
+			if (value is IDictionary dictionary)
+				return "{" + string.Join(", ", dictionary.Keys.Cast<object>().Select(k => Format(k) + ": " + Format(dictionary[k]))) + "}";
+			if (value is IEnumerable items && !(value is Component))
+				return "[" + string.Join(", ", items.Cast<object>().Select(Format)) + "]";
+			return value.ToString();
+		}
+	}
+}
