@@ -81,6 +81,8 @@ namespace UnityEngine
             for (int i = 0; i < 5; i++)
                 foreach (GameObject go in objects.Where(g => g.transform.parent == null && !g.isPrefab).ToArray()) DestroyNow(go);
             Coroutine.all.Clear();
+            inFrame = false;
+            building = 0;
             pendingDestroy.Clear();
             Scenes.Clear();
             frame = 0;
