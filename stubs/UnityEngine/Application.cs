@@ -65,6 +65,7 @@ namespace UnityEngine
             try { Host.scenes[load.name](); }
             finally { Host.building--; }
             foreach (GameObject go in Host.objects.Where(g => g.transform.parent == null).ToArray()) Host.Wake(go);
+            Host.FlushDestroys();
             if (load.op != null) { load.op.progress = 1; load.op.isDone = true; }
         }
 

@@ -23,6 +23,8 @@ namespace UnityEngine
                 foreach (KeyValuePair<object, object> pair in map)
                     if (pair.Key is Component c && !(c is Transform)) CopyFields(c, pair.Value, c.GetType(), map);
                 root.name = src.name + "(Clone)";
+                root.transform.position = src.transform.position;
+                root.transform.rotation = src.transform.rotation;
                 place?.Invoke(root.transform);
             }
             finally { Host.building--; }
@@ -60,9 +62,8 @@ namespace UnityEngine
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (typeof(Delegate).IsAssignableFrom(f.FieldType) || f.IsDefined(typeof(NonSerializedAttribute))) continue;
-                    bool serialized = t.Assembly == engine || (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly;
-                    if (!serialized) continue;
-                    object v = Map(f.GetValue(from), map, t.Assembly == engine);
+                    if (t.Assembly != engine && (f.IsInitOnly || !f.IsPublic && !f.IsDefined(typeof(SerializeField)))) continue;
+                    object v = Map(f.GetValue(from), map, false);
                     if (v != Skip) f.SetValue(to, v);
                 }
         }

@@ -48,6 +48,7 @@ namespace UnityEngine
                 inFrame = true;
                 frame++;
                 Time.Advance();
+                FlushDestroys();
                 BeforeFrame?.Invoke();
                 for (var fresh = Live(b => !b.started); fresh.Length > 0; fresh = Live(b => !b.started))
                     foreach (MonoBehaviour mb in fresh)
@@ -60,12 +61,7 @@ namespace UnityEngine
                     if (mb.enabledCalled) Invoke(mb, "Update", null, false);
                 Coroutine.Resume(false);
                 Coroutine.Resume(true);
-                while (pendingDestroy.Count > 0)
-                {
-                    Object o = pendingDestroy[0];
-                    pendingDestroy.RemoveAt(0);
-                    DestroyNow(o);
-                }
+                FlushDestroys();
                 Scenes.EndOfFrame();
                 inFrame = false;
             }
@@ -91,11 +87,21 @@ namespace UnityEngine
             Random.InitState(0);
         }
 
+        internal static void FlushDestroys()
+        {
+            while (pendingDestroy.Count > 0)
+            {
+                Object o = pendingDestroy[0];
+                pendingDestroy.RemoveAt(0);
+                DestroyNow(o);
+            }
+        }
+
         static MonoBehaviour[] Live(Func<MonoBehaviour, bool> which) { return behaviours.Where(b => b.enabledCalled && which(b)).ToArray(); }
 
         internal static void Propagate(GameObject go, bool on)
         {
-            if (on && building > 0) return;
+            if (on && (building > 0 || !go.live)) return;
             if (!on) Coroutine.Stop(c => c.owner.go == go);
             foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToArray())
                 if (on) Activate(mb); else Deactivate(mb);

@@ -17,8 +17,6 @@ namespace UnityEngine
 
         public static Object Load(string path, System.Type type)
         {
-            if (type == typeof(GameObject)) return Host.GetPrefab(path);
-            if (type == typeof(Sprite)) return new Sprite { name = Path.GetFileName(path) };
             foreach (string ext in new[] { ".json", ".txt" })
             {
                 string file = Path.Combine(Host.resourcesPath, path + ext);
