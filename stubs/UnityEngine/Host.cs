@@ -46,25 +46,30 @@ namespace UnityEngine
             for (int i = 0; i < frames; i++)
             {
                 inFrame = true;
-                frame++;
-                Time.Advance();
-                FlushDestroys();
-                BeforeFrame?.Invoke();
-                for (var fresh = Live(b => !b.started); fresh.Length > 0; fresh = Live(b => !b.started))
-                    foreach (MonoBehaviour mb in fresh)
-                        if (!mb.started && mb.enabledCalled)
-                        {
-                            mb.started = true;
-                            if (Invoke(mb, "Start", null, false) is IEnumerator routine) mb.StartCoroutine(routine);
-                        }
-                foreach (MonoBehaviour mb in Live(b => b.started))
-                    if (mb.enabledCalled) Invoke(mb, "Update", null, false);
-                Coroutine.Resume(false);
-                Coroutine.Resume(true);
-                FlushDestroys();
-                Scenes.EndOfFrame();
-                inFrame = false;
+                try { Frame(); }
+                finally { inFrame = false; }
             }
+        }
+
+        static void Frame()
+        {
+            frame++;
+            Time.Advance();
+            FlushDestroys();
+            BeforeFrame?.Invoke();
+            for (var fresh = Live(b => !b.started); fresh.Length > 0; fresh = Live(b => !b.started))
+                foreach (MonoBehaviour mb in fresh)
+                    if (!mb.started && mb.enabledCalled)
+                    {
+                        mb.started = true;
+                        if (Invoke(mb, "Start", null, false) is IEnumerator routine) mb.StartCoroutine(routine);
+                    }
+            foreach (MonoBehaviour mb in Live(b => b.started))
+                if (mb.enabledCalled) Invoke(mb, "Update", null, false);
+            Coroutine.Resume(false);
+            Coroutine.Resume(true);
+            FlushDestroys();
+            Scenes.EndOfFrame();
         }
 
         public static void Pause(bool paused)
@@ -77,8 +82,6 @@ namespace UnityEngine
             for (int i = 0; i < 5; i++)
                 foreach (GameObject go in objects.Where(g => g.transform.parent == null && !g.isPrefab).ToArray()) DestroyNow(go);
             Coroutine.all.Clear();
-            inFrame = false;
-            building = 0;
             pendingDestroy.Clear();
             Scenes.Clear();
             frame = 0;
