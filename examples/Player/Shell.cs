@@ -52,8 +52,8 @@ namespace Player
 		{
 			switch (command)
 			{
-				case "frames": Host.Step(int.Parse(args[0])); break;
-				case "seconds": Host.RunSeconds(float.Parse(args[0], CultureInfo.InvariantCulture)); break;
+				case "frames": Host.Step(int.Parse(args[0])); Clock(); break;
+				case "seconds": Host.RunSeconds(float.Parse(args[0], CultureInfo.InvariantCulture)); Clock(); break;
 				case "load": Application.LoadLevel(args[0]); Host.Step(1); break;
 				case "call": Call(Find(args[0]), args[1], args.Skip(2).ToArray()); break;
 				case "set": Set(Find(args[0]), Rest(line, 2)); break;
@@ -66,6 +66,11 @@ namespace Player
 				case "sent": foreach (string s in GameSparks.Backend.TakeSent()) output.WriteLine(s); break;
 				default: throw new ArgumentException("unknown command " + command);
 			}
+		}
+
+		void Clock()
+		{
+			output.WriteLine("frame " + Host.frame + ", time " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s");
 		}
 
 		static string[] Split(string line)
@@ -207,14 +212,16 @@ namespace Player
 			throw new ArgumentException("no type in " + path);
 		}
 
+		static readonly Assembly[] assemblies = { typeof(GameTime).Assembly, typeof(Host).Assembly };
+
 		static Type FindType(string name)
 		{
-			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+			foreach (Assembly assembly in assemblies)
 			{
 				Type type = assembly.GetType(name);
 				if (type != null) return type;
 			}
-			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+			foreach (Assembly assembly in assemblies)
 				foreach (string space in new[] { "UnityEngine.", "OBREZA.", "GameSparks.", "GameSparks.Core." })
 				{
 					Type type = assembly.GetType(space + name);
