@@ -152,7 +152,7 @@ public class UIGrid : MonoBehaviour
             if (!t.gameObject.activeSelf) continue;
             int a = maxPerLine > 0 ? i % maxPerLine : i, b = maxPerLine > 0 ? i / maxPerLine : 0;
             if (arrangement == Arrangement.Vertical) { int c = a; a = b; b = c; }
-            t.localPosition = new Vector3(cellWidth * a, -cellHeight * b, t.localPosition.z);
+            t.localPosition = new Vector3(cellWidth * a, 0f - cellHeight * b, t.localPosition.z);
             i++;
         }
     }
