@@ -349,7 +349,7 @@ namespace OBREZA
 
         private float TrainingTimeRequired(UnitDefinition unitDefinition)
         {
-            int level = Game.instance.UnitLevel(unitDefinition);
+            int level = Game.instance.GetTroopLevel(unitDefinition);
             // Levels are 1-based, while the array is 0-based.
             float timeRequired = unitDefinition.levels[level - 1].time;
             return timeRequired;
