@@ -13,4 +13,9 @@ public class MasterAudio : MonoBehaviour
         Debug.Log("MasterAudio: play " + sType);
         return true;
     }
+
+    public static void StopAllOfSound(string sType)
+    {
+        Debug.Log("MasterAudio: stop " + sType);
+    }
 }
