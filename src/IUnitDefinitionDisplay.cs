@@ -1,0 +1,7 @@
+/// <summary>
+/// A view that shows a unit definition.
+/// </summary>
+public interface IUnitDefinitionDisplay
+{
+    UnitDefinition definition { set; }
+}

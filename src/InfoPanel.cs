@@ -1,0 +1,9 @@
+public class InfoPanel : AnimatedPanel
+{
+    public enum Mode
+    {
+        Info
+    }
+
+    public Mode mode;
+}

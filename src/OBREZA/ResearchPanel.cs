@@ -1,0 +1,6 @@
+namespace OBREZA
+{
+    public class ResearchPanel : AnimatedPanel
+    {
+    }
+}
