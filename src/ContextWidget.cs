@@ -9,7 +9,7 @@ public class ContextWidget : MonoBehaviour
     public static void UpdateDisplay()
     {
         ContextWidget widget = FindObjectOfType<ContextWidget>();
-        if (widget == null || GridCursor.instance == null)
+        if (widget == null)
             return;
         GridObject gridObject = GridCursor.instance.gridObject;
         if (gridObject == null || gridObject.mapObject == null)
