@@ -80,7 +80,7 @@ public class MapEditHeroGrid : PanelController, IHandleMessage<MapMessage> {
 			HeroInstance hero = null;
 			if(playerHeroes){
 				
-				List<HeroInstance> list = OBREZA.MapEditorController.instance.map.heroes;
+				List<HeroInstance> list = GameEditorController.instance.map.heroes;
 				foreach (HeroInstance h in list) {
 					// A hero already on the map is reused as the same object, so level edits
 					// change the map's own hero.
@@ -114,7 +114,7 @@ public class MapEditHeroGrid : PanelController, IHandleMessage<MapMessage> {
 	}
 
 	void UpdateOverrideToggle() {
-		Map map = OBREZA.MapEditorController.instance.map;
+		Map map = GameEditorController.instance.map;
 		if (map && overrideToggle) {
 			// bool.Parse throws on a stored value that isn't "True" or "False".
 			bool on = map.metadata.ContainsKey("heroOverride") && bool.Parse(map.metadata["heroOverride"]);
@@ -128,7 +128,7 @@ public class MapEditHeroGrid : PanelController, IHandleMessage<MapMessage> {
 	public void OnOverrideToggle() {
 		if (!muteOverrideToggle) {
 			bool value = UIToggle.current.value;
-			Map map = OBREZA.MapEditorController.instance.map;
+			Map map = GameEditorController.instance.map;
 			if (map) {
 				map.metadata["heroOverride"] = value ? true.ToString() : false.ToString();
 			}
