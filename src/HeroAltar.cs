@@ -40,6 +40,8 @@ public class HeroAltar : MonoBehaviour
         if (heroId == null || !heroPrefab)
             return;
 
+        heroInstance.FullHeal();
+
         spawnedHero = Instantiate(heroPrefab, transform.position, transform.rotation) as Hero;
         spawnedHero.hero = heroInstance;
         spawnedHero.gameObject.layer = gameObject.layer;
