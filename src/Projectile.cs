@@ -1,7 +1,9 @@
 using UnityEngine;
+using PathologicalGames;
 
 /// <summary>
-/// A shot that flies in a straight line to its destination at speed units per second of game time.
+/// A shot that flies in a straight line to its destination at speed units per second of game time,
+/// then goes back to the pool it was spawned from.
 /// </summary>
 public class Projectile : MonoBehaviour
 {
@@ -29,6 +31,9 @@ public class Projectile : MonoBehaviour
         {
             transform.position = destination;
             flying = false;
+            SpawnPool pool = GetComponentInParent<SpawnPool>();
+            if (pool != null)
+                pool.Despawn(transform);
         }
         else
         {

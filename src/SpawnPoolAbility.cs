@@ -30,7 +30,10 @@ public class SpawnPoolAbility : BaseAbility
             while (projectile.flying)
                 yield return null;
         }
-        pool.Despawn(shot);
+        else
+        {
+            pool.Despawn(shot);
+        }
         if (health != null)
             health.Damage(damage, specialAttackFlags, specialAttackMultiplier);
     }

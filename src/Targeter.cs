@@ -41,11 +41,9 @@ public class Targeter : MonoBehaviour
     {
         Transform best = null;
         float bestDistance = float.MaxValue;
-        foreach (Target t in targetTracker.targets)
+        foreach (GameObject t in targetTracker.targets)
         {
             Transform candidate = t.transform;
-            if (candidate == null)
-                continue;
             Character character = candidate.GetComponent<Character>();
             bool flying = character != null && character.flying;
             if (flying ? !CanTargetAir : !CanTargetGround)
