@@ -232,7 +232,7 @@ public class BattleReplayController : BattleControllerBase, IVillageInfoSource, 
 
 		LoadMap(battleInstance["map"].ToString());
 
-		StartCoroutine(RunEvents());
+		StartBattle();
 	}
 
 	IEnumerator RunEvents() {
@@ -377,17 +377,14 @@ public class BattleReplayController : BattleControllerBase, IVillageInfoSource, 
 			heroOverride = true;
 		}
 
-		// ClearMapObjects resets every total and available amount to zero before spawning, and
-		// CreateMapObjects then rebuilds the available amounts.
+		// ClearMapObjects resets every available amount to zero before spawning (the recorded
+		// totals stay), and CreateMapObjects then rebuilds the available amounts.
 		ClearMapObjects();
 		CreateMapObjects();
 	}
 
 	private void ClearMapObjects() {
 		grid.Clear();
-		totalGold = 0;
-		totalElixir = 0;
-		totalDarkElixir = 0;
 		availableGold = 0;
 		availableElixir = 0;
 		availableDarkElixir = 0;

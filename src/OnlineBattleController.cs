@@ -748,7 +748,7 @@ public class OnlineBattleController : BattleControllerBase
 		base.OnHeroSpawn(hero, pt);
 
 		if (hero.hero.isFromDonate) {
-			for (int i = 0; i < Game.instance.heroes.Count; i++) {
+			for (int i = Game.instance.heroes.Count - 1; i >= 0; i--) {
 				if (Game.instance.heroes [i].donatedPlayerId == hero.hero.donatedPlayerId && Game.instance.heroes [i].uniqueId == hero.hero.uniqueId) {
 					Game.instance.heroes.Remove (Game.instance.heroes[i]);
 				}
