@@ -127,7 +127,9 @@ public abstract class BattleControllerBase : MonoBehaviour, ITroopSource, IAltar
 		{
 			if(!unitDefinition.prefab || !ConsumeTroops(unitDefinition, 1)) return false;
 			GameObject troop = Instantiate(unitDefinition.prefab, point, Quaternion.identity) as GameObject;
-			troop.GetComponent<Character>().enabled = true;
+			Character character = troop.GetComponent<Character>();
+			character.level = GetTroopLevel(unitDefinition);
+			character.enabled = true;
 			StartBattle();
 			OnTroopSpawn(unitDefinition, point);
 			return true;
