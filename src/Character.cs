@@ -61,10 +61,15 @@ public class Character : MonoBehaviour
             health.OnDeath += HandleOnDeath;
     }
 
+    /// <summary>
+    /// A troop's damage and reach come from its unit at its level, when the unit has them.
+    /// </summary>
     void Start()
     {
         if (unitDefinition && unitDefinition.HasProperty(UnitPropertyType.Damage))
             attackPower = unitDefinition.GetProperty(UnitPropertyType.Damage, level);
+        if (unitDefinition && unitDefinition.HasProperty(UnitPropertyType.AttackRange))
+            attackRange = unitDefinition.GetProperty(UnitPropertyType.AttackRange, level);
     }
 
     void OnEnable()
