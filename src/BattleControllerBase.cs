@@ -178,7 +178,6 @@ public abstract class BattleControllerBase : MonoBehaviour, ITroopSource, IAltar
 
 	protected virtual GridObject SpawnMapObject(MapObject mapObject)
 	{
-		GridObject newGridObject = null;
 		UnitDefinition buildingDef = UnitDatabase.instance.GetUnitById(mapObject.idString);
 		if(!buildingDef)
 		{
