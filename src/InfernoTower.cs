@@ -57,6 +57,7 @@ public class InfernoTower : Targeter
         attackMode = true;
         CanTargetAir = true;
         CanTargetGround = true;
+        targetTracker.range = new Vector3(beam.range, beam.range, beam.range);
         targetTracker.perimeterLayer = gameObject.layer;
         targetTracker.targetLayers = (LayerMask)(1 << (gameObject.layer == GameConfig.PlayerUnitLayer ? GameConfig.EnemyUnitLayer : GameConfig.PlayerUnitLayer));
         targetTracker.enabled = true;
