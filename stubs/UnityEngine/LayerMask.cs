@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: LayerMask and the project's layer list (Resources/Layers.json {"name": index}, else the built-in list).
+// Stand-in for the Unity engine: LayerMask and the project's layer list (the game's Resources/Layers.json, {"name": index}).
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
@@ -15,9 +15,7 @@ namespace UnityEngine
             get
             {
                 if (layers != null) return layers;
-                string file = Path.Combine(Host.resourcesPath, "Layers.json");
-                return layers = File.Exists(file) ? JsonSerializer.Deserialize<Dictionary<string, int>>(File.ReadAllText(file))
-                    : new Dictionary<string, int> { ["Default"] = 0, ["TransparentFX"] = 1, ["Ignore Raycast"] = 2, ["Water"] = 4, ["UI"] = 5, ["PlayerUnit"] = 8, ["EnemyUnit"] = 9 };
+                return layers = JsonSerializer.Deserialize<Dictionary<string, int>>(File.ReadAllText(Path.Combine(Host.resourcesPath, "Layers.json")));
             }
         }
 
