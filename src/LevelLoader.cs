@@ -405,7 +405,7 @@ public class LevelLoader : MonoBehaviour
             while (waitingForUrl)
                 yield return new WaitForEndOfFrame();
 
-            if (url != string.Empty)
+            if (!string.IsNullOrEmpty(url))
             {
                 bool downloading = false;
 

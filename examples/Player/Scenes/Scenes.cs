@@ -8,7 +8,7 @@ namespace Player
 	{
 		public static void Register()
 		{
-			Host.RegisterScene("LoadingGui", () => { });
+			LoadingGui();
 		}
 	}
 }
