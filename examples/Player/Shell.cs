@@ -146,6 +146,7 @@ namespace Player
 			if (type == typeof(bool)) return bool.Parse(text);
 			if (type.IsEnum) return Enum.Parse(type, text);
 			if (type == typeof(GameObject)) return Find(text);
+			if (type == typeof(SimpleJSON.JSONNode)) return SimpleJSON.JSON.Parse(text);
 			if (typeof(Component).IsAssignableFrom(type)) return Find(text).GetComponent(type);
 			return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 		}

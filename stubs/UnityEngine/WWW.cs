@@ -12,7 +12,8 @@ namespace UnityEngine
 
     public sealed class WWW : IDisposable
     {
-        readonly int readyFrame = Host.frame + 1;
+        // A read takes two frames, half of it arriving on the first.
+        readonly int startFrame = Host.frame;
         readonly byte[] data;
 
         public WWW(string url)
@@ -27,8 +28,8 @@ namespace UnityEngine
         public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
 
         public string url { get; }
-        public bool isDone { get { return Host.frame >= readyFrame; } }
-        public float progress { get { return isDone ? 1f : 0f; } }
+        public bool isDone { get { return Host.frame >= startFrame + 2; } }
+        public float progress { get { return Math.Min(1f, (Host.frame - startFrame) / 2f); } }
         string err;
         public string error { get { return isDone ? err : null; } private set { err = value; } }
         public byte[] bytes { get { return isDone ? data : null; } }

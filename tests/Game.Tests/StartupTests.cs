@@ -11,8 +11,6 @@ public class StartupTests : World
 
 	public StartupTests()
 	{
-		Backend.Reset();
-		LevelLoader.reloadOnPause = true;
 		player.Start();
 	}
 

@@ -15,7 +15,11 @@ public abstract class World : IDisposable
 	protected World()
 	{
 		Host.Reset();
+		GameSparks.Backend.Reset();
+		MasterAudio.playedSounds.Clear();
 		GameTime.scale = 1;
+		Game.editorMode = false;
+		LevelLoader.reloadOnPause = true;
 		player = new Player.Shell(output);
 	}
 

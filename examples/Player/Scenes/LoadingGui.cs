@@ -1,18 +1,15 @@
 // The LoadingGui scene: the persistent LevelLoader (with GameClient and GameMessageHandler) and the panels
-// under it, kept across loads; and the scenes it loads next (UseAgreement, and a placeholder Main).
-using System.Reflection;
+// under it, kept across loads; and the scenes it loads next (UseAgreement).
 using UnityEngine;
 
 namespace Player
 {
 	public static partial class Scenes
 	{
-		static void LoadingGui()
+		static partial void RegisterLoading()
 		{
 			Host.RegisterScene("LoadingGui", BuildLoadingGui);
 			Host.RegisterScene("UseAgreement", () => new GameObject("UseAgreement"));
-			// Placeholder until the Main scene is built: an empty scene, replaced by a later RegisterScene("Main").
-			Host.RegisterScene("Main", () => new GameObject("Main"));
 		}
 
 		static void BuildLoadingGui()
@@ -66,36 +63,6 @@ namespace Player
 			loader.registerPassword = Add<UIInput>(loader.registerTween, "Password");
 			loader.registerRetypePassword = Add<UIInput>(loader.registerTween, "RetypePassword");
 			loader.registerResult = Add<UILabel>(loader.registerTween, "Result");
-		}
-
-		/// <summary>A component on a new child of parent named name, or on parent itself when name is null.</summary>
-		static T Add<T>(Object parent, string name) where T : Component
-		{
-			GameObject at = parent is GameObject go ? go : ((Component)parent).gameObject;
-			if (name != null)
-			{
-				var child = new GameObject(name);
-				child.transform.SetParent(at.transform, false);
-				at = child;
-			}
-			return at.AddComponent<T>();
-		}
-
-		/// <summary>An alpha tween from 'from' to 'to' on the panel, waiting to be played.</summary>
-		static TweenAlpha Tween(UIPanel panel, float from, float to)
-		{
-			TweenAlpha tween = Add<TweenAlpha>(panel, null);
-			tween.from = from;
-			tween.to = to;
-			tween.value = from;
-			tween.enabled = false;
-			return tween;
-		}
-
-		/// <summary>Sets a serialized private field, as the scene file would.</summary>
-		static void Wire(object target, string field, object value)
-		{
-			target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 		}
 	}
 }
