@@ -73,23 +73,36 @@ namespace Player
 			output.WriteLine("frame " + Host.frame + ", time " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s");
 		}
 
+		/// <summary>Words split at spaces; "quoted text" and JSON ({...} or [...]) stay one word each.</summary>
 		static string[] Split(string line)
 		{
 			var words = new List<string>();
-			var word = new StringBuilder();
-			bool quoted = false;
-			foreach (char c in line)
+			int i = 0;
+			while (i < line.Length)
 			{
-				if (c == '"') { quoted = !quoted; continue; }
-				if (char.IsWhiteSpace(c) && !quoted)
+				if (char.IsWhiteSpace(line[i])) { i++; continue; }
+				int start = i;
+				if (line[i] == '"')
 				{
-					if (word.Length > 0) { words.Add(word.ToString()); word.Clear(); }
+					int end = line.IndexOf('"', i + 1);
+					end = end < 0 ? line.Length : end;
+					words.Add(line.Substring(i + 1, end - i - 1));
+					i = end + 1;
 					continue;
 				}
-				word.Append(c);
+				int depth = 0;
+				bool inString = false;
+				for (; i < line.Length; i++)
+				{
+					char c = line[i];
+					if (inString) { if (c == '\\') i++; else if (c == '"') inString = false; continue; }
+					if (c == '"' && depth > 0) inString = true;
+					else if (c == '{' || c == '[') depth++;
+					else if (c == '}' || c == ']') depth--;
+					else if (char.IsWhiteSpace(c) && depth <= 0) break;
+				}
+				words.Add(line.Substring(start, i - start));
 			}
-			if (word.Length > 0)
-				words.Add(word.ToString());
 			return words.ToArray();
 		}
 
