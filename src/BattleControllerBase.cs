@@ -187,8 +187,8 @@ public abstract class BattleControllerBase : MonoBehaviour, ITroopSource, IAltar
 		GameObject newBuilding = Instantiate(buildingDef.prefab, Vector3.zero, Quaternion.identity) as GameObject;
 		GridObject newGridObject = newBuilding.GetComponent<GridObject>();
 		newGridObject.transform.position = new Vector3(mapObject.x + newGridObject.size.x * 0.5f, 0, mapObject.y + newGridObject.size.y * 0.5f);
-		newGridObject.SendMessage("EnterAttackMode", SendMessageOptions.DontRequireReceiver);
 		newGridObject.mapObject = mapObject;
+		newGridObject.SendMessage("EnterAttackMode", SendMessageOptions.DontRequireReceiver);
 		grid.Add(newGridObject);
 		newGridObject.SnapToGrid();
 

@@ -419,8 +419,8 @@ public class BattleReplayController : BattleControllerBase, IVillageInfoSource, 
 			// The map object's x and y are the footprint's corner, while the prefab is placed by
 			// its centre. For example, a 3x3 building at x=10 lands at 11.5.
 			newGridObject.transform.position = new Vector3(mapObject.x + newGridObject.size.x * 0.5f, 0, mapObject.y + newGridObject.size.y * 0.5f);
-			newGridObject.SendMessage("EnterAttackMode", SendMessageOptions.DontRequireReceiver);
 			newGridObject.mapObject = mapObject;
+			newGridObject.SendMessage("EnterAttackMode", SendMessageOptions.DontRequireReceiver);
 
 			grid.Add(newGridObject);
 			newGridObject.SnapToGrid();
