@@ -98,7 +98,7 @@ public class Character : MonoBehaviour
         Vector3 to = building.transform.position - transform.position;
         to.y = 0f;
         float distance = Vector3.Distance(building.transform.position, transform.position);
-        if (distance > buildingReach)
+        if (distance > buildingReach + 0.01f)
         {
             transform.rotation = Quaternion.LookRotation(to.normalized, Vector3.up);
             transform.position = transform.position + to.normalized * Mathf.Min(moveSpeed * GameTime.deltaTime, distance - buildingReach);

@@ -161,6 +161,8 @@ namespace Player
 			if (type == typeof(GameObject)) return Find(text);
 			if (type == typeof(SimpleJSON.JSONNode)) return SimpleJSON.JSON.Parse(text);
 			if (typeof(Component).IsAssignableFrom(type)) return Find(text).GetComponent(type);
+			MethodInfo read = type.GetMethod("FromJSON", new[] { typeof(SimpleJSON.JSONNode) });
+			if (read != null) { object value = Activator.CreateInstance(type); read.Invoke(value, new object[] { SimpleJSON.JSON.Parse(text) }); return value; }
 			return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 		}
 
