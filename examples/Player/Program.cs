@@ -12,11 +12,14 @@ namespace Player
 		{
 			TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
 			Console.Out.Flush();
+			// The player's prefs last across runs, as on a device; Unity saves them when the game quits.
+			UnityEngine.PlayerPrefs.file = Path.Combine(AppContext.BaseDirectory, "PlayerPrefs.json");
 			var player = new Shell(Console.Out);
 			player.Start();
 			string line;
 			while ((line = input.ReadLine()) != null)
 				player.Execute(line);
+			UnityEngine.PlayerPrefs.Save();
 		}
 	}
 }

@@ -1,23 +1,42 @@
-// Stand-in for the Unity engine: PlayerPrefs, kept in memory.
+// Stand-in for the Unity engine: PlayerPrefs, kept in memory and, where the host names a file, saved there
+// so they last across runs.
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
 
 namespace UnityEngine
 {
     public sealed class PlayerPrefs
     {
-        static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        class Store
+        {
+            public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
+            public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
+            public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
+        }
 
-        static T Get<T>(string key, T defaultValue) { return values.TryGetValue(key, out object v) && v is T t ? t : defaultValue; }
+        /// <summary>The host's file for the prefs (null: memory only). Read when set, written by Save.</summary>
+        public static string file
+        {
+            get { return path; }
+            set
+            {
+                path = value;
+                store = path != null && File.Exists(path) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(path)) : new Store();
+            }
+        }
+        static string path;
+        static Store store = new Store();
 
-        public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
-        public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
-        public static void SetInt(string key, int value) { values[key] = value; }
-        public static void SetFloat(string key, float value) { values[key] = value; }
-        public static void SetString(string key, string value) { values[key] = value; }
-        public static bool HasKey(string key) { return values.ContainsKey(key); }
-        public static void DeleteKey(string key) { values.Remove(key); }
-        public static void DeleteAll() { values.Clear(); }
-        public static void Save() { }
+        public static int GetInt(string key, int defaultValue = 0) { return store.ints.TryGetValue(key, out int v) ? v : defaultValue; }
+        public static float GetFloat(string key, float defaultValue = 0f) { return store.floats.TryGetValue(key, out float v) ? v : defaultValue; }
+        public static string GetString(string key, string defaultValue = "") { return store.strings.TryGetValue(key, out string v) ? v : defaultValue; }
+        public static void SetInt(string key, int value) { DeleteKey(key); store.ints[key] = value; }
+        public static void SetFloat(string key, float value) { DeleteKey(key); store.floats[key] = value; }
+        public static void SetString(string key, string value) { DeleteKey(key); store.strings[key] = value; }
+        public static bool HasKey(string key) { return store.ints.ContainsKey(key) || store.floats.ContainsKey(key) || store.strings.ContainsKey(key); }
+        public static void DeleteKey(string key) { store.ints.Remove(key); store.floats.Remove(key); store.strings.Remove(key); }
+        public static void DeleteAll() { store = new Store(); }
+        public static void Save() { if (path != null) File.WriteAllText(path, JsonSerializer.Serialize(store)); }
     }
 }
