@@ -261,8 +261,8 @@ public class GameClient : MonoBehaviour
 			request.SetEventAttribute(attribute, data);
 		
 		float timestamp = Time.realtimeSinceStartup;
-		// The queue stays closed until this request succeeds; no error callback is passed here, so
-		// a failed send leaves canPopQueue false.
+		// The queue stays closed until this request is answered; the one callback gets errors too,
+		// so a failed send reopens it as well.
 		_instance.canPopQueue = false;
 		request.Send((responseMsg) => 
 		{

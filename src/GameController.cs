@@ -17,6 +17,9 @@ public class GameController : SceneController
     void Start()
     {
         SpawnUpdatedTroops();
+        // The village is up: the loading panels that covered its load go.
+        if (LevelLoader.instance != null)
+            LevelLoader.instance.DismissLoadingPanels();
     }
 
     public void SpawnUpdatedTroops()

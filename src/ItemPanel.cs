@@ -84,7 +84,7 @@ public class ItemPanel : AnimatedPanel
             Debug.Log("Virtual goods not set in GetVirtualGoods response. Defaulting to zero.");
         }
 		
-        Widget_VirtualGoodEntry[] items = itemGrid.GetComponentsInChildren<Widget_VirtualGoodEntry>();
+        Widget_VirtualGoodEntry[] items = itemGrid.GetComponentsInChildren<Widget_VirtualGoodEntry>(true);
 
         // The empty-state label is hidden by zero scale rather than deactivation, so it keeps its
         // place in the layout.

@@ -133,7 +133,7 @@ public class LeaderPanel : AnimatedPanel
         newHeroItem.gameObject.SetActive(false);
 
         List<HeroInstance> heroes = Game.instance.heroes;
-        WidgetHeroItem[] items = itemGrid.GetComponentsInChildren<WidgetHeroItem>();;
+        WidgetHeroItem[] items = itemGrid.GetComponentsInChildren<WidgetHeroItem>(true);
 
         for (int i = 0; i < heroes.Count; i++)
         {

@@ -156,6 +156,7 @@ namespace Player
 		static object Convert(string text, Type type)
 		{
 			if (type == typeof(string)) return text;
+			if (text == "null" && !type.IsValueType) return null;
 			if (type == typeof(bool)) return bool.Parse(text);
 			if (type.IsEnum) return Enum.Parse(type, text);
 			if (type == typeof(GameObject)) return Find(text);
@@ -181,7 +182,7 @@ namespace Player
 			throw new ArgumentException(target.name + " takes no value");
 		}
 
-		static readonly string[] shown = { "text", "spriteName", "alpha", "value", "isEnabled" };
+		static readonly string[] shown = { "text", "spriteName", "sprite2D", "sprite", "alpha", "value", "isEnabled" };
 
 		/// <summary>The object and its children as the screen would show them.</summary>
 		void Show(Transform node, int depth)

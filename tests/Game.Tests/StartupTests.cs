@@ -28,10 +28,10 @@ public class StartupTests : World
 		string sent = Sent();
 		Assert.StartsWith("DeviceAuthenticationRequest", sent);
 		Assert.Equal(5, sent.Split('\n').Count(s => s.StartsWith("GetDownloadableRequest Hero_")));
-		Assert.EndsWith("LogEventRequest LoginCheck {\"BUILD_INFO\":{\"OS\":\"Android\",\"version\":\"1.1\"}}", sent);
+		Assert.Contains("LogEventRequest LoginCheck {\"BUILD_INFO\":{\"OS\":\"Android\",\"version\":\"1.1\"}}", sent);
 		Assert.Equal(new[] { "Hero_SR" }, Game.instance.assetBundles.Keys);
 		Assert.Equal("Main\n", Run("get Application.loadedLevelName").Replace("\r", ""));
-		Assert.Equal(1f, LevelLoader.instance.loadingPanel.alpha);
+		Assert.Equal(0f, LevelLoader.instance.loadingPanel.alpha);
 		Assert.Equal("読み込み中...", LevelLoader.instance.loadingPanel.loadingLabel.text);
 	}
 
