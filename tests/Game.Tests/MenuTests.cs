@@ -14,25 +14,9 @@ public class MenuTests : World
 
 	public MenuTests()
 	{
-		ClearGameStatics();
 		player.Start();
 		Run("reply LoginCheck {\"scriptData\":{\"loginCheck\":\"ok\"}}", "frames 40");
 		Backend.TakeSent();
-	}
-
-	/// <summary>The game's statics outlive its scenes: subscriptions, the event queue, input blocks and caches start empty.</summary>
-	static void ClearGameStatics()
-	{
-		const BindingFlags flags = BindingFlags.Static | BindingFlags.NonPublic;
-		foreach (string field in new[] { "subscriptionList", "eventRequestQueue" })
-		{
-			object value = typeof(GameClient).GetField(field, flags).GetValue(null);
-			value.GetType().GetMethod("Clear").Invoke(value, null);
-		}
-		typeof(InputBlocker<BusyPanel>).GetField("count", flags).SetValue(null, 0);
-		typeof(InputBlocker<TouchBlockerPanel>).GetField("count", flags).SetValue(null, 0);
-		ItemPanel._virtualGoodsCache = null;
-		MailPanel.forceGet = false;
 	}
 
 	static GuiController Gui { get { return GuiController.instance; } }

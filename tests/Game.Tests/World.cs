@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -20,7 +21,23 @@ public abstract class World : IDisposable
 		GameTime.scale = 1;
 		Game.editorMode = false;
 		LevelLoader.reloadOnPause = true;
+		ClearGameStatics();
 		player = new Player.Shell(output);
+	}
+
+	/// <summary>The game's statics outlive its scenes: subscriptions, the event queue, input blocks and caches start empty.</summary>
+	static void ClearGameStatics()
+	{
+		const BindingFlags flags = BindingFlags.Static | BindingFlags.NonPublic;
+		foreach (string field in new[] { "subscriptionList", "eventRequestQueue" })
+		{
+			object value = typeof(GameClient).GetField(field, flags).GetValue(null);
+			value.GetType().GetMethod("Clear").Invoke(value, null);
+		}
+		typeof(InputBlocker<BusyPanel>).GetField("count", flags).SetValue(null, 0);
+		typeof(InputBlocker<TouchBlockerPanel>).GetField("count", flags).SetValue(null, 0);
+		ItemPanel._virtualGoodsCache = null;
+		MailPanel.forceGet = false;
 	}
 
 	/// <summary>Runs Player commands, one a line, and gives what they printed.</summary>
