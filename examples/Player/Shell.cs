@@ -55,7 +55,7 @@ namespace Player
 				case "frames": Host.Step(int.Parse(args[0])); Clock(); break;
 				case "seconds": Host.RunSeconds(float.Parse(args[0], CultureInfo.InvariantCulture)); Clock(); break;
 				case "load": Application.LoadLevel(args[0]); Host.Step(1); break;
-				case "call": Call(Find(args[0]), args[1], args.Skip(2).ToArray()); break;
+				case "call": Result(Call(Find(args[0]), args[1], args.Skip(2).ToArray())); break;
 				case "set": Set(Find(args[0]), Rest(line, 2)); break;
 				case "show": Show(Find(args[0]).transform, 0); break;
 				case "get": output.WriteLine(Format(Get(args[0]))); break;
@@ -66,6 +66,13 @@ namespace Player
 				case "sent": foreach (string s in GameSparks.Backend.TakeSent()) output.WriteLine(s); break;
 				default: throw new ArgumentException("unknown command " + command);
 			}
+		}
+
+		/// <summary>What a call answers, when it answers something other than a coroutine.</summary>
+		void Result(object value)
+		{
+			if (value != null && !(value is IEnumerator))
+				output.WriteLine(Format(value));
 		}
 
 		void Clock()
@@ -160,7 +167,10 @@ namespace Player
 			if (type.IsEnum) return Enum.Parse(type, text);
 			if (type == typeof(GameObject)) return Find(text);
 			if (type == typeof(SimpleJSON.JSONNode)) return SimpleJSON.JSON.Parse(text);
+			if (type == typeof(Map)) return new Map(SimpleJSON.JSON.Parse(text));
+			if (type == typeof(UnitDefinition)) return UnitDatabase.instance.GetUnitById(text);
 			if (typeof(Component).IsAssignableFrom(type)) return Find(text).GetComponent(type);
+			if (type.IsClass && text.Contains('/')) return Get(text);
 			return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 		}
 
@@ -210,20 +220,26 @@ namespace Player
 				Show(child, depth + 1);
 		}
 
-		/// <summary>TYPE.MEMBER[.MEMBER ...]: a static member of a game or stand-in type, then members of its value.</summary>
+		/// <summary>TYPE.MEMBER[.MEMBER ...]: a static member of a game or stand-in type, then members of its value;
+		/// or PATH.COMPONENT[.MEMBER ...] (a PATH with a '/'): that component of the object, then members of it.</summary>
 		public static object Get(string path)
 		{
 			string[] parts = path.Split('.');
-			for (int n = parts.Length - 1; n >= 1; n--)
+			int n = parts.Length - 1;
+			object value;
+			if (parts[0].Contains('/'))
+				value = Find(parts[0]).GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == parts[n = 1]) ?? throw new ArgumentException("no " + parts[1] + " on " + parts[0]);
+			else
 			{
-				Type type = FindType(string.Join(".", parts.Take(n)));
-				if (type == null) continue;
-				object value = Member(type, null, parts[n]);
-				for (int i = n + 1; i < parts.Length; i++)
-					value = value == null ? throw new NullReferenceException(string.Join(".", parts.Take(i)) + " is null") : Member(value.GetType(), value, parts[i]);
-				return value;
+				while (n >= 1 && FindType(string.Join(".", parts.Take(n))) == null)
+					n--;
+				if (n < 1)
+					throw new ArgumentException("no type in " + path);
+				value = Member(FindType(string.Join(".", parts.Take(n))), null, parts[n]);
 			}
-			throw new ArgumentException("no type in " + path);
+			for (int i = n + 1; i < parts.Length; i++)
+				value = value == null ? throw new NullReferenceException(string.Join(".", parts.Take(i)) + " is null") : Member(value.GetType(), value, parts[i]);
+			return value;
 		}
 
 		static readonly Assembly[] assemblies = { typeof(GameTime).Assembly, typeof(Host).Assembly };
