@@ -16,11 +16,19 @@ public class SpawnPoolAbility : BaseAbility
         get { return PoolManager.Pools[poolName]; }
     }
 
+    /// <summary>
+    /// Fires and is done: the shot flies on its own, so the ability can fire again on its cooldown.
+    /// </summary>
     protected override IEnumerator Run()
     {
         Transform target = targeter != null ? targeter.target : null;
-        if (target == null)
-            yield break;
+        if (target != null)
+            StartCoroutine(Shoot(target));
+        yield break;
+    }
+
+    IEnumerator Shoot(Transform target)
+    {
         Health health = target.GetComponent<Health>();
         Transform shot = pool.Spawn(prefabName, transform.position, Quaternion.identity);
         Projectile projectile = shot.GetComponent<Projectile>();

@@ -54,7 +54,7 @@ namespace UnityEngine
     }
 
     [Serializable]
-    public class Keyframe
+    public struct Keyframe
     {
         public float time, value;
         public Keyframe(float time, float value) { this.time = time; this.value = value; }
@@ -64,6 +64,7 @@ namespace UnityEngine
     public class AnimationCurve
     {
         public Keyframe[] keys;
+        public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)

@@ -37,7 +37,7 @@ namespace UnityEngine
             return go;
         }
 
-        public static GameObject GetPrefab(string name) { return prefabs.TryGetValue(name, out GameObject go) ? go : null; }
+        public static GameObject GetPrefab(string name) { return name != null && prefabs.TryGetValue(name, out GameObject go) ? go : null; }
 
         public static void RunSeconds(float seconds) { Step((int)Math.Ceiling(seconds / frameStep - 1e-4)); }
 
