@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using GameSparks;
 using OBREZA;
 using SimpleJSON;
@@ -14,8 +13,6 @@ public class VillageTests : World
 	public VillageTests()
 	{
 		player.Start();
-		MethodInfo addVillage = typeof(Player.Scenes).GetMethod("AddVillage", BindingFlags.NonPublic | BindingFlags.Static);
-		Host.RegisterScene("Village", () => addVillage.Invoke(null, new object[] { new GameObject("Main").transform }));
 	}
 
 	static string Sent() { return string.Join("\n", Backend.TakeSent()); }
@@ -29,7 +26,7 @@ public class VillageTests : World
 		Game.instance.map = new Map(JSON.Parse("{\"mapObjects\":[{\"uniqueId\":1,\"idString\":\"town_hall\",\"level\":" + townHall + ",\"x\":10,\"y\":10}," +
 			"{\"uniqueId\":2,\"idString\":\"barracks\",\"level\":" + barracksLevel + ",\"x\":4,\"y\":4" + barracksJson + "}," + camps + "]}"));
 		Game.instance.elixir = elixir;
-		Run("load Village");
+		Run("load Main");
 		Sent();
 	}
 

@@ -1,5 +1,5 @@
-// The village part of the Main scene: its controller, the "main" pool and the grid holding the
-// player's buildings from Game's map, placed as the controllers place them.
+// The village part of the Main scene (whose root holds the GameController): the "main" pool and the grid
+// holding the player's buildings from Game's map, placed as the controllers place them.
 using UnityEngine;
 
 namespace Player
@@ -8,7 +8,6 @@ namespace Player
 	{
 		static partial void AddVillage(Transform sceneRoot)
 		{
-			Add<GameController>(sceneRoot, "GameController");
 			AddMainPool(sceneRoot);
 			Grid grid = Add<Grid>(sceneRoot, "Grid");
 			foreach (MapObject mapObject in Game.instance.map)
