@@ -22,6 +22,7 @@ namespace Player
 			var root = new GameObject(scene);
 			Add<Grid>(root, "Grid");
 			AddMainPool(root);
+			Add<Camera>(root, "Camera").tag = "MainCamera";
 			return root.AddComponent<T>();
 		}
 
