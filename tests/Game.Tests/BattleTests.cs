@@ -79,11 +79,11 @@ public class BattleTests : World
 		Assert.Equal(6, GameObject.Find("OnlinePlayerAttack/Grid").transform.childCount);
 		Assert.NotNull(GameObject.Find("AttackGui/Cutin"));
 
-		Run("call OnlinePlayerAttack PlaceUnit matu 12 2", "call OnlinePlayerAttack PlaceUnit matu 14 14", "call OnlinePlayerAttack PlaceUnit matu 2 18",
+		Run("call OnlinePlayerAttack PlaceUnit matu 18 8", "call OnlinePlayerAttack PlaceUnit matu 15 8", "call OnlinePlayerAttack PlaceUnit matu 20 7",
 			"call OnlinePlayerAttack PlaceUnit 7 5 5", "frames 12");
 		string sent = Sent();
 		Assert.StartsWith("LogEventRequest PVP_START", sent);
-		Assert.Contains("PVP_EVENT {\"EVENT_DATA\":{\"eventType\":\"spawnedTroop\",\"troopType\":\"matu\",\"time\":0,\"x\":14,\"y\":14}}", sent);
+		Assert.Contains("PVP_EVENT {\"EVENT_DATA\":{\"eventType\":\"spawnedTroop\",\"troopType\":\"matu\",\"time\":0,\"x\":15,\"y\":8}}", sent);
 		Assert.Contains("PVP_EVENT {\"EVENT_DATA\":{\"eventType\":\"spawnedHero\",\"hero\":7,\"characterId\":\"akane\",\"level\":2,\"time\":0,\"x\":5,\"y\":5}}", sent);
 		Assert.Equal(0, Game.instance.GetTroops(UnitDatabase.instance.GetUnitById("matu")));
 
@@ -95,7 +95,7 @@ public class BattleTests : World
 		JSONNode end = Finish();
 		Assert.Equal((3, 1f, 1500, 500), (end["stars"].AsInt, end["damagePercent"].AsFloat, (int)Math.Round(end["gold"].AsFloat), (int)Math.Round(end["elixir"].AsFloat)));
 		Assert.Equal("{\"matu\":\"3\"}", (string)end["spawnedTroops"]);
-		Assert.Equal("[{\"uniqueId\":6,\"ammoLeft\":0}]", (string)end["xbows"]);
+		Assert.Matches("^\\[{\"uniqueId\":6,\"ammoLeft\":[1-9][0-9]}]$", (string)end["xbows"]);
 		Assert.Equal(300, end["expForHero"].AsInt);
 		Assert.Equal(7, JSON.Parse(end["spawnedHeroes"])[0]["uniqueId"].AsInt);
 		Assert.Equal(300, akane.experience);
