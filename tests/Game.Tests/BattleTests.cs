@@ -36,14 +36,14 @@ public class BattleTests : World
 		return "{\"type\":1,\"width\":40,\"height\":40,\"mapObjects\":" + Buildings + ",\"heroes\":" + heroes + ",\"metadata\":" + metadata + "}";
 	}
 
-	/// <summary>The match reply for the enemy Bob, then the battle scene with the enemy's map.</summary>
+	/// <summary>The match reply for the enemy Bob, then find match on the main screen: the battle scene with the enemy's map.</summary>
 	void Match(string metadata = "{}")
 	{
 		Run("reply PVP_MATCH {\"scriptData\":{\"type\":\"PVP_MATCH\",\"isNPC\":false,\"enemy\":{\"opponentId\":\"p2\",\"map\":" + MapJson(metadata) +
 			",\"opponentHeroes\":[{\"uniqueId\":21,\"altarId\":1,\"experience\":0,\"level\":1,\"synthCount\":0,\"characterId\":\"sora\",\"health\":300," +
 			"\"leaderType\":\"None\",\"timeTillRevive\":0}]},\"enemyTrophies\":812,\"anOpponentName\":\"Bob\",\"enemySecretary\":\"sora\"," +
 			"\"enemySecretaryLevel\":2,\"enemyLeagueName\":\"Bronze\",\"changeInTrophiesWin\":12,\"changeInTrophiesLose\":-8,\"enemyGold\":2000," +
-			"\"enemyElixir\":1500,\"enemyDarkElixir\":0}}", "load OnlinePlayerAttack", "frames 5");
+			"\"enemyElixir\":1500,\"enemyDarkElixir\":0}}", "call \"UI Root\" FindMatch", "frames 35");
 	}
 
 	static HeroInstance AddHero(int uniqueId, string characterId, int level, LeaderType leaderType)
@@ -109,7 +109,7 @@ public class BattleTests : World
 	[Fact]
 	public void MatchReplyWithAnErrorStopsThere()
 	{
-		Run("reply PVP_MATCH {\"scriptData\":{\"type\":\"PVP_MATCH\",\"error\":true,\"errorMessage\":\"no opponent\"}}", "load OnlinePlayerAttack", "frames 5");
+		Run("reply PVP_MATCH {\"scriptData\":{\"type\":\"PVP_MATCH\",\"error\":true,\"errorMessage\":\"no opponent\"}}", "call \"UI Root\" FindMatch", "frames 35");
 		Assert.Equal("LogEventRequest SHIELD_REMOVE {}\nLogEventRequest PVP_MATCH {}", Sent());
 		Assert.False(Battle.enemyInfoReceived);
 		Assert.Equal(0, GameObject.Find("OnlinePlayerAttack/Grid").transform.childCount);
