@@ -63,12 +63,14 @@ public class GameEditorController : MonoBehaviour
 		_map = new Map(3);
 		_map.width = 40;
 		_map.height = 40;
+		Game.instance.heroSource = _map;
 	}
 
     public void LoadMap(string filename)
     {
         JSONNode json = JSON.Parse(File.ReadAllText(filename));
         _map = new Map(json);
+        Game.instance.heroSource = _map;
 
         // Old grid objects are cleared before spawning, so objects from the previous map do not
         // remain.
@@ -76,7 +78,7 @@ public class GameEditorController : MonoBehaviour
         SpawnMapObjects();
 
         // Announces the new map on the Apex message bus for any listeners.
-        Apex.Services.GameServices.messageBus.Post(_map);
+        Apex.Services.GameServices.messageBus.Post(new MapMessage { type = MapMessage.Type.DidDeserializeMap });
     }
 
     public void SaveMap(string filename)

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using SimpleJSON;
-using Apex.Services;
 
 /// <summary>
 /// A village map: its buildings, the heroes kept with it and string metadata ("troopOverride",
@@ -26,9 +25,6 @@ public class Map : IEnumerable<MapObject>, IHeroSource
         this.type = type;
     }
 
-    /// <summary>
-    /// Reads a map and tells the message bus (MapMessage.Type.DidDeserializeMap).
-    /// </summary>
     public Map(JSONNode json)
     {
         this.json = (JSONClass)json;
@@ -44,7 +40,6 @@ public class Map : IEnumerable<MapObject>, IHeroSource
             heroes.Add(hero);
         }
         ReadStrings(json["metadata"], metadata);
-        GameServices.messageBus.Post(new MapMessage { type = MapMessage.Type.DidDeserializeMap });
     }
 
     public JSONNode ToJSON()
@@ -87,9 +82,13 @@ public class Map : IEnumerable<MapObject>, IHeroSource
         mapObjects.Add(mapObject);
     }
 
+    /// <summary>
+    /// A map keeps one hero per character (the editor's hero grid has a row each, ticked again on a load).
+    /// </summary>
     public void AddHero(HeroInstance hero)
     {
-        HeroInstance.AddTo(heroes, hero);
+        if (!heroes.Exists(h => h.characterId == hero.characterId))
+            HeroInstance.AddTo(heroes, hero);
     }
 
     public void RemoveHero(int uniqueId)

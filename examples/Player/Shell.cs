@@ -106,15 +106,15 @@ namespace Player
 			return words.ToArray();
 		}
 
-		/// <summary>The line after its first n words, as typed (JSON and text keep their spaces).</summary>
+		/// <summary>The line after its first n words (a "quoted" one counts as one), as typed (JSON and text keep their spaces).</summary>
 		static string Rest(string line, int n)
 		{
 			string rest = line;
 			for (int i = 0; i < n; i++)
 			{
 				rest = rest.TrimStart();
-				int space = rest.IndexOfAny(new[] { ' ', '\t' });
-				rest = space < 0 ? "" : rest.Substring(space);
+				int space = rest.StartsWith("\"") ? rest.IndexOf('"', 1) + 1 : rest.IndexOfAny(new[] { ' ', '\t' });
+				rest = space <= 0 ? "" : rest.Substring(space);
 			}
 			rest = rest.Trim();
 			return rest.Length > 1 && rest[0] == '"' && rest[rest.Length - 1] == '"' ? rest.Substring(1, rest.Length - 2) : rest;
@@ -158,7 +158,7 @@ namespace Player
 			if (type == typeof(string)) return text;
 			if (type == typeof(bool)) return bool.Parse(text);
 			if (type.IsEnum) return Enum.Parse(type, text);
-			if (type == typeof(GameObject)) return Find(text);
+			if (type == typeof(GameObject)) return Host.GetPrefab(text) ?? Find(text);
 			if (type == typeof(SimpleJSON.JSONNode)) return SimpleJSON.JSON.Parse(text);
 			if (typeof(Component).IsAssignableFrom(type)) return Find(text).GetComponent(type);
 			return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -72,6 +73,7 @@ namespace UnityEngine
         {
             if (v == null || v is string || v.GetType().IsValueType) return v;
             if (v is Object o) return map.TryGetValue(o, out object m) ? m : o;
+            if (v is Delegate d) return Rebind(d, map);
             Type type = v.GetType();
             if (v is Array a)
             {
@@ -92,6 +94,26 @@ namespace UnityEngine
                 return copy;
             }
             return keepOthers ? v : Skip;
+        }
+
+        /// <summary>A handler (an NGUI event delegate) aimed at the clones: its target, or the captures of a lambda.</summary>
+        static Delegate Rebind(Delegate d, Dictionary<object, object> map)
+        {
+            object target = d.Target;
+            if (target is Object) target = Map(target, map, true);
+            else if (target != null && target.GetType().IsDefined(typeof(CompilerGeneratedAttribute), false))
+            {
+                object copy = RuntimeHelpers.GetUninitializedObject(target.GetType());
+                bool moved = false;
+                foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    object was = f.GetValue(target), now = Map(was, map, true);
+                    moved |= now != was;
+                    f.SetValue(copy, now);
+                }
+                if (moved) target = copy;
+            }
+            return target == d.Target ? d : Delegate.CreateDelegate(d.GetType(), target, d.Method);
         }
     }
 }
