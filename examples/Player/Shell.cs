@@ -172,6 +172,8 @@ namespace Player
 			if (type == typeof(UnitDefinition)) return UnitDatabase.instance.GetUnitById(text);
 			if (typeof(Component).IsAssignableFrom(type)) return Find(text).GetComponent(type);
 			if (type.IsClass && text.Contains('/')) return Get(text);
+			MethodInfo read = type.GetMethod("FromJSON", new[] { typeof(SimpleJSON.JSONNode) });
+			if (read != null) { object value = Activator.CreateInstance(type); read.Invoke(value, new object[] { SimpleJSON.JSON.Parse(text) }); return value; }
 			return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 		}
 
