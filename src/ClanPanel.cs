@@ -501,6 +501,7 @@ public class ClanPanel : AnimatedPanel
 							JSONNode temp = members[i];
 							members[i] = members[j];
 							members[j] = temp;
+							trophies = trophies2;
 						}
 					}
 				}
@@ -912,6 +913,7 @@ public class ClanPanel : AnimatedPanel
 							JSONNode temp = members[i];
 							members[i] = members[j];
 							members[j] = temp;
+							trophies = trophies2;
 						}
 					}
 				}

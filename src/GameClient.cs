@@ -210,6 +210,8 @@ public class GameClient : MonoBehaviour
 	static void HandleAuthRequestResponse(GSTypedResponse response)
 	{
 		Debug.Log("[GameClient]: HandleAuthRequestResponse");
+		Game.instance.playerId = response.BaseData.GetString("userId");
+		Game.instance.displayName = response.BaseData.GetString("displayName");
 	}
 	
 	static void HandleAuthRequestError(GSTypedResponse response)

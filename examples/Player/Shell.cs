@@ -56,7 +56,7 @@ namespace Player
 				case "seconds": Host.RunSeconds(float.Parse(args[0], CultureInfo.InvariantCulture)); Clock(); break;
 				case "load": Application.LoadLevel(args[0]); Host.Step(1); break;
 				case "call": Result(Call(Find(args[0]), args[1], args.Skip(2).ToArray())); break;
-				case "set": Set(Find(args[0]), Rest(line, 2)); break;
+				case "set": Set(args[0], Rest(line, 2)); break;
 				case "show": Show(Find(args[0]).transform, 0); break;
 				case "get": output.WriteLine(Format(Get(args[0]))); break;
 				case "reply": GameSparks.Backend.Reply(args[0], Rest(line, 2)); break;
@@ -120,7 +120,7 @@ namespace Player
 			for (int i = 0; i < n; i++)
 			{
 				rest = rest.TrimStart();
-				int space = rest.IndexOfAny(new[] { ' ', '\t' });
+				int space = rest.StartsWith("\"") ? rest.IndexOf('"', 1) + 1 : rest.IndexOfAny(new[] { ' ', '\t' });
 				rest = space < 0 ? "" : rest.Substring(space);
 			}
 			rest = rest.Trim();
@@ -167,7 +167,7 @@ namespace Player
 			if (type == typeof(bool)) return bool.Parse(text);
 			if (type.IsEnum) return Enum.Parse(type, text);
 			if (type == typeof(GameObject)) return Find(text);
-			if (type == typeof(SimpleJSON.JSONNode)) return SimpleJSON.JSON.Parse(text);
+			if (typeof(SimpleJSON.JSONNode).IsAssignableFrom(type)) return SimpleJSON.JSON.Parse(text);
 			if (type == typeof(Map)) return new Map(SimpleJSON.JSON.Parse(text));
 			if (type == typeof(UnitDefinition)) return UnitDatabase.instance.GetUnitById(text);
 			if (typeof(Component).IsAssignableFrom(type)) return Find(text).GetComponent(type);
@@ -177,13 +177,24 @@ namespace Player
 			return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 		}
 
-		/// <summary>Types into the input, picks in the popup list or switches the toggle on the object.</summary>
-		static void Set(GameObject target, string value)
+		/// <summary>
+		/// Types into the input, picks in the popup list or switches the toggle on the object; PATH.MEMBER sets
+		/// that public member of the object's component instead (a row's data set before its SetInfo).
+		/// </summary>
+		static void Set(string path, string value)
 		{
+			string member = "value";
+			int dot = path.LastIndexOf('.');
+			if (GameObject.Find(path) == null && dot > 0)
+			{
+				member = path.Substring(dot + 1);
+				path = path.Substring(0, dot);
+			}
+			GameObject target = Find(path);
 			foreach (Component component in target.GetComponents<Component>())
 			{
-				PropertyInfo property = component.GetType().GetProperty("value");
-				FieldInfo field = property == null ? component.GetType().GetField("value") : null;
+				PropertyInfo property = component.GetType().GetProperty(member);
+				FieldInfo field = property == null ? component.GetType().GetField(member) : null;
 				Type type = property != null ? property.PropertyType : field?.FieldType;
 				if (type == null)
 					continue;
