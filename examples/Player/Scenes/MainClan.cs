@@ -52,9 +52,10 @@ namespace Player
 			Popups(new[] { "Casual", "Competitive" }, c.selectAtmosphere, c.editAtmosphere);
 			Popups(new[] { "Always", "Once a week", "Rarely", "Never" }, c.selectWarFrequency, c.editWarFrequency);
 			for (int i = 1; i <= 3; i++)
-				Add<ClanIconButton>(c.chooseClanIconPanel, "Icon" + i).icon = Add<UISprite>(c.chooseClanIconPanel.transform.Find("Icon" + i), null);
-			foreach (ClanIconButton icon in c.chooseClanIconPanel.GetComponentsInChildren<ClanIconButton>())
-				icon.icon.spriteName = "mark_clan_00" + icon.name.Substring(4);
+			{
+				ClanIconButton icon = Add<ClanIconButton>(c.chooseClanIconPanel, "Icon" + i);
+				(icon.icon = Add<UISprite>(icon, null)).spriteName = "mark_clan_00" + i;
+			}
 			c.createClanIcon.spriteName = "mark_clan_001";
 			c.chooseClanIconPanel.gameObject.SetActive(false);
 
