@@ -118,13 +118,13 @@ public class BattleTests : World
 	[Fact]
 	public void ReplayPlaysTheRecordedEventsAtTheirTimesThenFinishes()
 	{
-		BattleReplayController.battleId = "b1";
 		string events = "[{\"eventType\":\"spawnedTroop\",\"troopType\":\"buna\",\"time\":1,\"x\":3,\"y\":4}," +
 			"{\"eventType\":\"spawnedHero\",\"hero\":7,\"characterId\":\"akane\",\"level\":2,\"time\":2.5,\"x\":5,\"y\":5}," +
 			"{\"eventType\":\"heroUseSkill\",\"uniqueId\":7,\"time\":4}]";
 		string map = MapJson("{\"heroOverride\":\"true\"}", "[{\"uniqueId\":7,\"characterId\":\"akane\",\"level\":2,\"health\":340}]");
 		Run("reply BATTLE_REPLAY {\"scriptData\":{\"type\":\"BATTLE_REPLAY\",\"battleInstance\":{\"events\":" + events +
-			",\"duration\":6,\"gold\":1300,\"elixir\":0,\"map\":" + map + "}}}", "load BattleReplay", "frames 1");
+			",\"duration\":6,\"gold\":1300,\"elixir\":0,\"map\":" + map + "}}}",
+			"set \"UI Root/MailPanel/MailEntry.battleId\" b1", "call \"UI Root/MailPanel/MailEntry\" Replay", "frames 2");
 		Assert.Equal("LogEventRequest BATTLE_REPLAY {\"EVENT_DATA\":{\"battleId\":\"b1\"}}", Sent());
 		Assert.Equal(6, GameObject.Find("BattleReplay/Grid").transform.childCount);
 		Assert.Equal(2600f, Game.instance.villageInfoSource.maxGold);
