@@ -104,6 +104,10 @@ public abstract class BattleControllerBase : MonoBehaviour, ITroopSource, IAltar
 	{
 		if(started) return;
 		started = true;
+		// Each boss tower holding a hero shows its cut-in as the battle starts.
+		foreach(BossTower tower in BossTower.bossTowers)
+			if(tower.heroAltar != null && tower.heroAltar.heroInstance != null)
+				tower.StartCoroutine(tower.BattleStartCutin());
 		GameServices.messageBus.Post<GameMessage>(new GameMessage{type = GameMessage.Type.DidStartBattle});
 	}
 

@@ -107,6 +107,21 @@ public class CombatTests : World
 	}
 
 	[Fact]
+	public void TakenokoBossTowerShowsItsHeroCutinWhileGameTimeStopsAsTheBattleStarts()
+	{
+		Battle("{\"idString\":\"boss_tower\",\"level\":1,\"x\":10,\"y\":10,\"isTakenoko\":true,\"metadata\":{\"heroId\":\"takenoko_b\"}}");
+		Place("buna", 30, 30);
+		GameObject view = GameObject.Find("AttackGui/Cutin/View");
+		Assert.True(view.activeSelf);
+		Assert.Equal("takenoko_b_main", view.GetComponent<UI2DSprite>().sprite2D.name);
+		Assert.Equal(0f, GameTime.scale);
+		Run("seconds 0.3");
+		Assert.Equal(1f, GameTime.scale);
+		Run("seconds 1");
+		Assert.False(view.activeSelf);
+	}
+
+	[Fact]
 	public void BossTowerParametersDefaultWhenAbsentAndClampBelowZero()
 	{
 		Battle("{\"idString\":\"boss_tower\",\"level\":1,\"x\":10,\"y\":10,\"properties\":{\"zoneAreaAttackRange\":-2},\"metadata\":{\"heroId\":\"akane\"}}");
