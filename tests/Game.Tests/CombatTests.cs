@@ -133,8 +133,24 @@ public class CombatTests : World
 		Assert.False(tower.randomHero);
 		Assert.Equal("akane", tower.heroAltar.spawnedHero.hero.characterId);
 		Assert.Equal("BossTowerZenmetsu", tower.skillName);
-		Assert.Null(tower.skill);
+		Assert.IsType<BossTowerZenmetsu>(tower.skill);
 		Assert.Equal(650f, tower.health.maxHitpoints);
+	}
+
+	[Fact]
+	public void DefaultSkillStrikesEveryUnitInSkillRangeOnceTheTowerIsLow()
+	{
+		Battle("{\"idString\":\"boss_tower\",\"level\":1,\"x\":10,\"y\":10,\"metadata\":{\"heroId\":\"akane\"}}");
+		BossTower tower = BossTower.bossTowers.Single();
+		Vector3 centre = tower.transform.position;
+		// Past the mortar's reach but inside the skill's, and past the skill's.
+		Health near = Place("eno", centre.x, centre.z + 9), far = Place("eno", centre.x, centre.z + 13);
+		Run("seconds 0.1");
+		Assert.False(tower.skill.conditionsMet);
+		tower.health.Damage(520, SpecialAttackType.None, 1);
+		Assert.True(tower.skill.conditionsMet);
+		Run("seconds 0.5");
+		Assert.Equal((45f, 100f), (near.hitpoints, far.hitpoints));
 	}
 
 	[Theory]
@@ -151,9 +167,10 @@ public class CombatTests : World
 		Assert.Equal(100f, near.hitpoints);
 		Run("seconds 0.4");
 		// Nobody is in the bomb's zone, so the rotation goes on to the mortar, which lands on the ring band a second
-		// after the attack event; a skill instead fires whenever it is ready and the abilities wait.
+		// after the attack event (the default skill waits for the tower to be low); a skill whose conditions hold
+		// instead fires whenever it is ready and the abilities wait.
 		Assert.Equal(skill == null ? 45f : 100f, near.hitpoints);
 		Assert.Equal(near.hitpoints, far.hitpoints);
-		Assert.Equal(skill, tower.skill?.GetType().Name);
+		Assert.Equal(skill ?? "BossTowerZenmetsu", tower.skill.GetType().Name);
 	}
 }
