@@ -194,4 +194,10 @@ public class RowTests : World
 		Assert.Equal(new[] { date, time, noSeconds, noZero },
 			new[] { GameConfig.FormatDate(seconds), GameConfig.FormatTime(seconds), GameConfig.FormatTime(seconds, false), GameConfig.FormatTime(seconds, false, "") });
 	}
+
+	[Fact]
+	public void NectarCostsAWholeGemForAnyPartOfOne()
+	{
+		Assert.Equal(new[] { 0f, 1f, 2f }, new[] { GameConfig.GetGemsToBuyNectar(0), GameConfig.GetGemsToBuyNectar(25), GameConfig.GetGemsToBuyNectar(30) });
+	}
 }
