@@ -135,29 +135,36 @@ namespace Player
 			return found;
 		}
 
-		/// <summary>What a tap does: the named method of a component on the object, as a button or NGUI message would call it.</summary>
+		/// <summary>What a tap does: the named method of each component on the object that has it, as a button or
+		/// NGUI message would call it (GameObject.SendMessage); the first one's answer is the call's.</summary>
 		public static object Call(GameObject target, string method, string[] args)
 		{
+			object answer = null;
+			bool answered = false;
 			foreach (MonoBehaviour component in target.GetComponents<MonoBehaviour>())
 			{
-				for (Type type = component.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+				MethodInfo info = null;
+				for (Type type = component.GetType(); info == null && type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+					info = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+						.FirstOrDefault(m => m.Name == method && m.GetParameters().Length == args.Length);
+				if (info == null)
+					continue;
+				ParameterInfo[] parameters = info.GetParameters();
+				object[] values = new object[args.Length];
+				for (int i = 0; i < args.Length; i++)
+					values[i] = Convert(args[i], parameters[i].ParameterType);
+				object result = info.Invoke(component, values);
+				if (result is IEnumerator routine)
+					component.StartCoroutine(routine);
+				if (!answered)
 				{
-					foreach (MethodInfo info in type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					{
-						ParameterInfo[] parameters = info.GetParameters();
-						if (info.Name != method || parameters.Length != args.Length)
-							continue;
-						object[] values = new object[args.Length];
-						for (int i = 0; i < args.Length; i++)
-							values[i] = Convert(args[i], parameters[i].ParameterType);
-						object result = info.Invoke(component, values);
-						if (result is IEnumerator routine)
-							component.StartCoroutine(routine);
-						return result;
-					}
+					answer = result;
+					answered = true;
 				}
 			}
-			throw new ArgumentException("no method " + method + " with " + args.Length + " arguments on " + target.name);
+			if (!answered)
+				throw new ArgumentException("no method " + method + " with " + args.Length + " arguments on " + target.name);
+			return answer;
 		}
 
 		static object Convert(string text, Type type)

@@ -41,6 +41,8 @@ public class VillageTests : World
 	{
 		Village(80);
 		Assert.Equal(new Vector3(5.5f, 0, 5.5f), GameObject.Find(B).transform.position);
+		Run("call " + B + " OnClick", "frames 1");
+		Assert.Equal((barracks.gridObject, "kinokonouen_1"), (GridObject.GetSelection().Single(), GameObject.Find("UI Root/Tutorial").GetComponent<UISprite>().spriteName));
 		string said = Run("call " + B + " EnqueueTroop buna", "call " + B + " EnqueueTroop buna", "call " + B + " EnqueueTroop eno",
 			"get Game.instance.elixir", "get " + B + ".Barracks.trainingQueue.Count", "frames 1");
 		Assert.StartsWith("True\nTrue\nFalse\n30\n1\n", said.Replace("\r", ""));
