@@ -211,9 +211,6 @@ public abstract class BattleControllerBase : MonoBehaviour, ITroopSource, IAltar
 		{
 			producer.OnResourceAward += OnProducerResourceAward;
 		}
-		availableGold += mapObject["gold"];
-		availableElixir += mapObject["elixir"];
-		availableDarkElixir += mapObject["darkElixir"];
 		return newGridObject;
 	}
 

@@ -223,7 +223,7 @@ public class BossTower : Targeter
 	/// </summary>
 	public string skillName {
 		get {
-			if (!gridObject.mapObject.metadata.ContainsKey("skillName"))
+			if (gridObject.mapObject == null || !gridObject.mapObject.metadata.ContainsKey("skillName"))
 				return "BossTowerZenmetsu";
 			return gridObject.mapObject.metadata["skillName"];
 		} set {gridObject.mapObject.metadata["skillName"] = value;}
@@ -232,14 +232,13 @@ public class BossTower : Targeter
 	public int towerFrame
 	{
 		get {
+			if (gridObject.mapObject == null)
+				return 0;
 			if (!gridObject.mapObject.HasNonUnitProperty("towerFrame"))
 			{
 				gridObject.mapObject["towerFrame"] = 0f;
 			}
-			if (gridObject.mapObject != null)
-				return (int)Mathf.Max(0f, gridObject.mapObject["towerFrame"]);
-			else
-				return 0;
+			return (int)Mathf.Max(0f, gridObject.mapObject["towerFrame"]);
 		}
 		set {
 			// Every assignment redraws the tower sprite at once.

@@ -33,7 +33,6 @@ public class Game : MonoBehaviour, ITroopSource, IAltarHeroSource, IHeroSource, 
     public string playerId;
     public string displayName;
     public string country;
-    public string playerLeagueName;
     public string shieldExpiry;
     public int level = 1;
     public int exp;
@@ -331,5 +330,6 @@ public class Game : MonoBehaviour, ITroopSource, IAltarHeroSource, IHeroSource, 
 
     public string playerDisplayName { get { return displayName; } }
     public string playerClanName { get { return PlayerPrefs.GetString("clanName", string.Empty); } }
+    public string playerLeagueName { get { return PlayerPrefs.GetString("playerLeagueName", string.Empty); } }
     public string playerClanIconSpriteName { get { return PlayerPrefs.GetString("clanIconName", string.Empty); } }
 }

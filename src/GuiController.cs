@@ -365,6 +365,9 @@ public class GuiController : MonoBehaviour
         panelStack.Clear();
         panelStack.Push(homePanel);
         panelStack.Push(villagePanel);
+        if (placeLabel != null) {
+            placeLabel.text = currentPanel.placeName;
+        }
     }
 
     /// <summary>

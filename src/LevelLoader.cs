@@ -274,6 +274,8 @@ public class LevelLoader : MonoBehaviour
         else
         {
             registerResult.text = "Player registration success !!";
+            Game.instance.playerId = response["userId"] as string;
+            Game.instance.displayName = response["displayName"] as string;
         }
     }
 

@@ -9,6 +9,6 @@ public class MissionPanel : AnimatedPanel
     {
         GSRequestData data = new GSRequestData();
         data.AddString("shortCode", shortCode);
-        GameClient.SendEventRequest("ACHIEVEMENT_GET_REWARD", "EVENT_DATA", data, false);
+        GameClient.SendEventRequest("REWARD_ACHIEVEMENTS", "EVENT_DATA", data, false);
     }
 }

@@ -77,6 +77,7 @@ public class BattleTests : World
 		Assert.Contains("LogEventRequest PVP_MATCH {}", Sent());
 		Assert.Equal(("Bob", 812, 12, 2000f), (Battle.enemyDisplayName, Battle.enemyTrophies, Battle.battleTrophiesWin, Battle.enemyGold));
 		Assert.Equal(6, GameObject.Find("OnlinePlayerAttack/Grid").transform.childCount);
+		Assert.Equal("2000", Run("get OnlineBattleController.instance.availableGold").Trim());
 		Assert.NotNull(GameObject.Find("AttackGui/Cutin"));
 
 		Run("call OnlinePlayerAttack PlaceUnit matu 18 8", "call OnlinePlayerAttack PlaceUnit matu 15 8", "call OnlinePlayerAttack PlaceUnit matu 20 7",

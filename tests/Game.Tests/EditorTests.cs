@@ -53,7 +53,10 @@ public class EditorTests : World
 	[Fact]
 	public void BossTowerPanelShowsDefaultsThatAreSavedAndWritesWhatParses()
 	{
-		Place("boss_tower");
+		Run("call MapEditor SpawnBuilding boss_tower true", "frames 1");
+		BossTower boss = Placed("boss_tower").GetComponent<BossTower>();
+		Assert.Equal((650f, true), (boss.health.hitpoints, boss.GetComponent<BossTowerZenmetsu>() != null));
+		Run("call MapEditor CommitBuilding", "frames 1");
 		Run("call \"MapEditor/Grid/boss_tower(Clone)\" OnClick", "call EditorGui/BossTowerPanel PlayForward", "seconds 1.1");
 		string[] shown = { "HitPoints", "AttackPower", "SingleAttackRange", "AreaAttackRange", "AreaAttackMinRange", "ZoneAttackRange",
 			"SkillRange", "SkillMultiplier", "SkillCondition", "SpriteFrame", "SkillName" };
@@ -65,7 +68,6 @@ public class EditorTests : World
 
 		Run("set " + Boss + "AreaAttackRange 12.5", "set " + Boss + "SingleAttackRange abc", "set " + Boss + "SkillRange -4",
 			"set " + Boss + "AttackPower 999", "set " + Boss + "SkillName BossTowerBomb", "set " + Boss + "RandomizeHero true");
-		BossTower boss = Placed("boss_tower").GetComponent<BossTower>();
 		Assert.Equal((12.5f, 14f, 0f, 55f, "BossTowerBomb", true), (boss.areaAttackRange, boss.singleTargetAttackRange, boss.skillAttackRange,
 			boss.attackPower, boss.skillName, boss.randomHero));
 		Assert.Equal(1f, tower["randomHero"]);

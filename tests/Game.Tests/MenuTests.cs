@@ -91,7 +91,7 @@ public class MenuTests : World
 		GameClient.QueueEventRequest("PVP_EVENT", null, null);
 		Run("frames 3");
 		Assert.True(LevelLoader.instance.transform.Find("BusyPanel").gameObject.activeSelf);
-		Assert.Equal(6, Backend.TakeSent().Count(s => s.StartsWith("LogEventRequest ACHIEVEMENT_GET_REWARD")));
+		Assert.Equal(6, Backend.TakeSent().Count(s => s.StartsWith("LogEventRequest REWARD_ACHIEVEMENTS")));
 		Run("server up", "frames 1");
 		Assert.False(LevelLoader.instance.transform.Find("BusyPanel").gameObject.activeSelf);
 		Assert.Equal("", Sent());
@@ -163,7 +163,7 @@ public class MenuTests : World
 		Tap("", "ShowVillageUI");
 		Run("frames 10");
 		Assert.Equal(new PanelController[] { Gui.villagePanel, Gui.homePanel }, Gui.panelStack);
-		Assert.Equal(1f, Gui.villagePanel.alpha);
+		Assert.Equal((1f, "村"), (Gui.villagePanel.alpha, Gui.placeLabel.text));
 	}
 
 	[Fact]
@@ -322,7 +322,7 @@ public class MenuTests : World
 		Assert.Equal(Color.white, entry.transform.Find("Cost").GetComponent<UILabel>().color);
 		Run("reply GACHA_EXCHANGE {\"scriptData\":{\"heroInstance\":{\"uniqueId\":11,\"characterId\":\"sora\",\"level\":3}}}");
 		Tap("/GachaPanel/Hero", "Exchange");
-		Assert.Equal("メダル交換", AlertTitle());
+		Assert.Equal(("メダル交換", "メダルを300枚使って交換しますか？", "Rヒロイン"), (AlertTitle(), GameObject.Find(Alert).GetComponent<AlertPanel>().messageLabel.text, entry.transform.Find("Name").GetComponent<UILabel>().text));
 		Run("call " + Alert + " Ok", "frames 1");
 		Assert.Equal("LogEventRequest GACHA_EXCHANGE {\"EVENT_DATA\":{\"itemName\":\"Hero_R\"}}", Sent());
 		HeroInstance hero = Assert.Single(Game.instance.heroes);

@@ -4,6 +4,7 @@ using GameSparks;
 using Xunit;
 using GameObject = UnityEngine.GameObject;
 using Color = UnityEngine.Color;
+using PlayerPrefs = UnityEngine.PlayerPrefs;
 
 /// <summary>Jobs 11, 12 and 13: the list rows and views placed in the Main scene, and GameConfig's time formats.</summary>
 public class RowTests : World
@@ -131,14 +132,14 @@ public class RowTests : World
 		Assert.Equal((lit, true, false), (row.activeLevel.Count(a => a.activeSelf), row.rewardContents.activeSelf, row.progressContents.activeSelf));
 		Tap(path, "GetAward");
 		Assert.Equal(exp, Game.instance.exp);
-		Assert.Equal(new[] { "LogEventRequest PLAYER_GAIN_EXP {\"EVENT_DATA\":{\"expValue\":" + exp + "}}", "LogEventRequest ACHIEVEMENT_GET_REWARD {\"EVENT_DATA\":{\"shortCode\":\"WIN_10\"}}" }, Backend.TakeSent());
+		Assert.Equal(new[] { "LogEventRequest PLAYER_GAIN_EXP {\"EVENT_DATA\":{\"expValue\":" + exp + "}}", "LogEventRequest REWARD_ACHIEVEMENTS {\"EVENT_DATA\":{\"shortCode\":\"WIN_10\"}}" }, Backend.TakeSent());
 	}
 
 	[Fact]
 	public void ProfileRankAndZukanRowsFillZukanOpensDetailsCostTurnsRedWhenShortAndInfoShowsTheUnit()
 	{
 		Game.instance.level = 7;
-		Game.instance.playerLeagueName = "Elite";
+		PlayerPrefs.SetString("playerLeagueName", "Elite");
 		Tap("UI Root/PlayerProfilePanel/PlayerProfile", "SetInfo", "Ann", "Elms", 1200, 40, 12, 7, 3);
 		Assert.Equal("Ann|7|Elms|1200|40|12|7|3", Labels("UI Root/PlayerProfilePanel/PlayerProfile"));
 		Assert.Equal("mark_league_004_60", Row<UISprite>("UI Root/PlayerProfilePanel/PlayerProfile/leagueIcon").spriteName);

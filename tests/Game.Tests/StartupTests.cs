@@ -71,7 +71,7 @@ public class StartupTests : World
 		Assert.Equal(1f, GameObject.Find("LevelLoader/Login").GetComponent<UIPanel>().alpha);
 		Run("call LevelLoader ShowRegisterPanel", "set " + Register + "Username Alice", "set " + Register + "Password pw",
 			"set " + Register + "RetypePassword pw", "call LevelLoader ButtonRegister", "frames 1");
-		Assert.Equal("Player registration success !!", LevelLoader.instance.registerResult.text);
+		Assert.Equal(("Player registration success !!", Backend.UserId, "Alice"), (LevelLoader.instance.registerResult.text, Game.instance.playerId, Game.instance.displayName));
 		Assert.Contains("RegistrationRequest {\"userName\":\"alice\",\"password\":\"pw\",\"displayName\":\"Alice\"}", Sent());
 		Run("call LevelLoader BackToLogin", "set LevelLoader/Login/Username alice", "set LevelLoader/Login/Password pw", "call LevelLoader ButtonLogin", "frames 1");
 		Assert.Contains("AuthenticationRequest {\"userName\":\"alice\",\"password\":\"pw\"}", Sent());
