@@ -189,7 +189,7 @@ public class BeamAttack : BaseAbility {
 
             // Texture tiling follows beam length so the texture is not stretched: a 12.5 unit
             // length over 25 gives a scale of 0.5.
-            beams[i].GetComponent<Renderer>().material.mainTextureScale	= new Vector2( distFromCamToBeam / PLANE_DISTANCE, 1f);
+            beams[i].GetComponent<Renderer>().material.mainTextureScale	= new Vector2( Vector3.Distance( sourcePt, beamHitPoint ) / PLANE_DISTANCE, 1f);
 
 
          }
@@ -217,8 +217,9 @@ public class BeamAttack : BaseAbility {
       {
          if (effect[i] != null)
          {
-            // Pooled effects are destroyed here, not despawned, and the slots stay non-null.
-            Destroy(effect[i].transform.gameObject);
+            // Pooled effects go back to the pool, and Update spawns them again once enabled.
+            if (PoolManager.Pools.ContainsKey("main")) PoolManager.Pools["main"].Despawn(effect[i]);
+            effect[i] = null;
          }
       }
    }

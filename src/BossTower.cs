@@ -102,7 +102,7 @@ public class BossTower : Targeter
 	public float singleTargetAttackRange
 	{
 		get {
-			if (!gridObject.mapObject.HasNonUnitProperty("singleTargetAttackRange"))
+			if (gridObject.mapObject != null && !gridObject.mapObject.HasNonUnitProperty("singleTargetAttackRange"))
 			{
 				gridObject.mapObject["singleTargetAttackRange"] = 14.0f;
 			}
@@ -119,7 +119,7 @@ public class BossTower : Targeter
 	public float areaAttackRange
 	{
 		get {
-			if (!gridObject.mapObject.HasNonUnitProperty("areaAttackRange"))
+			if (gridObject.mapObject != null && !gridObject.mapObject.HasNonUnitProperty("areaAttackRange"))
 			{
 				gridObject.mapObject["areaAttackRange"] = 7.0f;
 			}
@@ -136,7 +136,7 @@ public class BossTower : Targeter
 	public float areaMinAttackRange
 	{
 		get {
-			if (!gridObject.mapObject.HasNonUnitProperty("areaMinAttackRange"))
+			if (gridObject.mapObject != null && !gridObject.mapObject.HasNonUnitProperty("areaMinAttackRange"))
 			{
 				gridObject.mapObject["areaMinAttackRange"] = 3.0f;
 			}
@@ -153,7 +153,7 @@ public class BossTower : Targeter
 	public float zoneAreaAttackRange
 	{
 		get {
-			if (!gridObject.mapObject.HasNonUnitProperty("zoneAreaAttackRange"))
+			if (gridObject.mapObject != null && !gridObject.mapObject.HasNonUnitProperty("zoneAreaAttackRange"))
 			{
 				gridObject.mapObject["zoneAreaAttackRange"] = 3.0f;
 			}
@@ -170,7 +170,7 @@ public class BossTower : Targeter
 	public float skillAttackRange
 	{
 		get {
-			if (!gridObject.mapObject.HasNonUnitProperty("skillAttackRange"))
+			if (gridObject.mapObject != null && !gridObject.mapObject.HasNonUnitProperty("skillAttackRange"))
 			{
 				gridObject.mapObject["skillAttackRange"] = 10.0f;
 			}
@@ -187,7 +187,7 @@ public class BossTower : Targeter
 	public float skillAttackMultiplier
 	{
 		get {
-			if (!gridObject.mapObject.HasNonUnitProperty("skillAttackMultiplier"))
+			if (gridObject.mapObject != null && !gridObject.mapObject.HasNonUnitProperty("skillAttackMultiplier"))
 			{
 				gridObject.mapObject["skillAttackMultiplier"] = 1.0f;
 			}
@@ -204,7 +204,7 @@ public class BossTower : Targeter
 	public float skillRequirementMultiplier
 	{
 		get {
-			if (!gridObject.mapObject.HasNonUnitProperty("skillRequirementMultiplier"))
+			if (gridObject.mapObject != null && !gridObject.mapObject.HasNonUnitProperty("skillRequirementMultiplier"))
 			{
 				gridObject.mapObject["skillRequirementMultiplier"] = 0.2f;
 			}
@@ -285,7 +285,7 @@ public class BossTower : Targeter
 
 	public IEnumerator BattleStartCutin()
 	{
-		if (!heroAltar.heroInstance.isTakenoko)
+		if (heroAltar.heroInstance != null && !heroAltar.heroInstance.isTakenoko)
 			yield break;
 
 		// Game time stops during the cutin and resumes once it hides.

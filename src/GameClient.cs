@@ -224,8 +224,7 @@ public class GameClient : MonoBehaviour
 	
 	public static void SendEventRequest(string eventName)
 	{
-		// Unlike the other senders this dereferences LevelLoader.instance without a null check.
-		if(LevelLoader.instance.offline) return;
+		if(LevelLoader.instance != null && LevelLoader.instance.offline) return;
 		
 		LogEventRequest request = new LogEventRequest();
 		request.SetEventKey(eventName);
@@ -407,9 +406,9 @@ public class GameClient : MonoBehaviour
 			subscriptionList[messageType] = new List<EventDelegate>();
 		
 		List<EventDelegate> subscribers = subscriptionList[messageType];
-		// A subscriber that subscribes or unsubscribes for the same type while running changes
-		// this list during enumeration, which throws.
-		foreach(EventDelegate subscriber in subscribers)
+		// A copy is walked, so a subscriber may subscribe or unsubscribe for the same type while
+		// running.
+		foreach(EventDelegate subscriber in subscribers.ToArray())
 		{
 			if(subscriber != null)
 				subscriber(data);

@@ -233,15 +233,17 @@ public class OnlineBattleController : BattleControllerBase
 			});
 
 			var requestAchievement = new GSRequestData();
+			// the achievement whose threshold this change crossed
+			int trophiesBefore = Game.instance.trophies - (int)trophyData;
 			switch(Game.instance.trophies)
 			{
-			case 300:
+			case int trophies when trophiesBefore < 300 && trophies >= 300:
 				requestAchievement.AddString("shortCode", "AR_TROPHIES_300");
 				break;
-			case 1000:
+			case int trophies when trophiesBefore < 1000 && trophies >= 1000:
 				requestAchievement.AddString("shortCode", "AR_TROPHIES_1000");
 				break;
-			case 2000:
+			case int trophies when trophiesBefore < 2000 && trophies >= 2000:
 				requestAchievement.AddString("shortCode", "AR_TROPHIES_2000");
 				break;
 			}
@@ -264,6 +266,12 @@ public class OnlineBattleController : BattleControllerBase
 		}
 		
 		yield return StartCoroutine(GetPvpMatch());
+		// no enemy map came (an error reply): say so and go back to the village
+		if (string.IsNullOrEmpty(downloadedMap))
+		{
+			AlertPanel.LocalizedShow("alertServerError", "alertServerErrorText", (ok) => LevelLoader.LoadLevel("Main", true), false);
+			yield break;
+		}
 		yield return StartCoroutine(LoadMap());
 		
 		// start recording for demo and possible replay

@@ -20,8 +20,7 @@ namespace OBREZA
         public event BarracksQueueDelegate OnQueueUpdated;
 
         /// <summary>
-        /// Never written in the shown code, so the HUD timer's time value stays at zero while the
-        /// fill rate shows progress.
+        /// Seconds left for the head of the queue, shown by the HUD timer.
         /// </summary>
         private float trainingTimeLeft = 0;
         /// <summary>
@@ -217,6 +216,7 @@ namespace OBREZA
 
             // The HUD fill rate is the head's elapsed share. For example, 15 s of a 60 s troop
             // gives 0.25; a zero required time gives 0 rather than dividing by zero.
+            trainingTimeLeft = queueItem.timeRequired - queueItem.time;
             hudTimer.time = trainingTimeLeft;
             hudTimer.rate = queueItem.timeRequired > 0 ? queueItem.time / queueItem.timeRequired : 0;
 
@@ -432,8 +432,8 @@ namespace OBREZA
             GSRequestData requestData = new GSRequestData();
             requestData.AddNumber("uniqueId", mapObject.uniqueId);
             requestData.AddString("troopType", troopType);
-            // Resources and the local queue change before the server replies. On error, only an
-            // alert is shown; neither the charge nor the queue entry is undone.
+            // Resources and the local queue change before the server replies. On error, an alert
+            // is shown, the charge is refunded and the unit taken off the queue again.
             GameClient.SendEventRequest(
                 "ENQUEUE_TROOP", "ENQUEUE_TROOP_DATA", requestData,
                 delegate(LogEventResponse response) {
@@ -443,6 +443,18 @@ namespace OBREZA
                         trainingQueue.First.Value.wait = false;
                 }, delegate(LogEventResponse errorResponse) {
                     AlertPanel.LocalizedShow("alertServerError", "alertServerErrorText", delegate(bool cancel) { }, false);
+                    RefundForTroop(troopUnitDefinition);
+                    foreach (TrainingQueueItem queueItem in trainingQueue)
+                    {
+                        if (queueItem.troopUnitDefinition == troopUnitDefinition)
+                        {
+                            if (--queueItem.count == 0)
+                                trainingQueue.Remove(queueItem);
+                            break;
+                        }
+                    }
+                    if (OnQueueUpdated != null)
+                        OnQueueUpdated(this);
                 }, false);
 
             return true;
@@ -464,8 +476,6 @@ namespace OBREZA
                 GameClient.SendEventRequest(
                     "FINISH_TROOP", "unitData", requestData,
                     delegate(LogEventResponse response) {
-                        // On error, finishingTroop stays true, so Update sends no further
-                        // FINISH_TROOP for this building.
                         finishingTroop = false;
                         MasterAudio.PlaySoundAndForget("se_016");
                         
@@ -491,6 +501,8 @@ namespace OBREZA
                         ContextWidget.UpdateDisplay();
                     }, delegate(LogEventResponse errorResponse) {
                         Debug.LogError("Error Finishing Troops");
+                        // Update sends FINISH_TROOP again.
+                        finishingTroop = false;
                     }, false);
             }
             else
@@ -535,6 +547,7 @@ namespace OBREZA
                 "DEQUEUE_TROOP", "DEQUEUE_TROOP_DATA", requestData,
                 delegate(LogEventResponse response) {
 					Debug.Log("Dequeue Time: " + (Time.realtimeSinceStartup - tStart));
+                    RefundForTroop(unitDefinition);
                     // Removes the item only if nothing else has changed its count while the
                     // request was in flight.
                     if (!refunded && queueItem.count == 1)

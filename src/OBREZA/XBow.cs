@@ -228,13 +228,14 @@ namespace OBREZA
 
       public void Reload()
       {
-         // Rounds are refilled only if the charge succeeds; reloadCost is read again for the log,
-         // after rounds has been reset.
-         bool success = Game.instance.ChargeResource( ResourceType.Elixir, reloadCost );
+         // Rounds are refilled only if the charge succeeds; the cost is kept for the log, since
+         // reloadCost falls to zero once rounds is reset.
+         float cost = reloadCost;
+         bool success = Game.instance.ChargeResource( ResourceType.Elixir, cost );
 
          if( success == true ) {
             rounds = maxRounds;
-            Debug.Log( "Recharged x-bow for " + reloadCost+ " elixir." );
+            Debug.Log( "Recharged x-bow for " + cost+ " elixir." );
             MasterAudio.PlaySoundAndForget( "UI Buy" );
          } else {
             Debug.Log( "Recharging x-bow requires " + reloadCost + " elixir." );

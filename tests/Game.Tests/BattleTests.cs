@@ -102,9 +102,12 @@ public class BattleTests : World
 		Assert.Equal(300, akane.experience);
 		Assert.Equal("300", GameObject.Find("AttackGui/Experience").GetComponent<UILabel>().text);
 
+		Game.instance.trophies = 290;
 		Run("push {\"data\":{\"type\":\"PVP_END\",\"playerLeagueRank\":{\"resourceBonus\":{\"gold\":500,\"elixir\":400,\"darkElixir\":10}},\"trophiesForPlayer\":12}}", "frames 3");
-		Assert.Equal((500f, 400f, 10f, 12), (Game.instance.gold, Game.instance.elixir, Game.instance.darkElixir, Game.instance.trophies));
-		Assert.Contains("LogEventRequest RANK_UPDATE {\"TROPHIES\":12", Sent());
+		Assert.Equal((500f, 400f, 10f, 302), (Game.instance.gold, Game.instance.elixir, Game.instance.darkElixir, Game.instance.trophies));
+		sent = Sent();
+		Assert.Contains("LogEventRequest RANK_UPDATE {\"TROPHIES\":302", sent);
+		Assert.Contains("REWARD_ACHIEVEMENTS {\"EVENT_DATA\":{\"shortCode\":\"AR_TROPHIES_300\"}}", sent);
 	}
 
 	[Fact]
@@ -114,6 +117,9 @@ public class BattleTests : World
 		Assert.Equal("LogEventRequest SHIELD_REMOVE {}\nLogEventRequest PVP_MATCH {}", Sent());
 		Assert.False(Battle.enemyInfoReceived);
 		Assert.Equal(0, GameObject.Find("OnlinePlayerAttack/Grid").transform.childCount);
+		Assert.Equal("エラー", GameObject.Find("LevelLoader/AlertPanel").GetComponent<AlertPanel>().titleLabel.text);
+		Run("call LevelLoader/AlertPanel Ok", "frames 40");
+		Assert.Equal("Main", Get("Application.loadedLevelName"));
 	}
 
 	[Fact]

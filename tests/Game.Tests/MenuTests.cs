@@ -80,6 +80,17 @@ public class MenuTests : World
 	}
 
 	[Fact]
+	public void ASubscriberMayUnsubscribeWhileHandlingAndTheNextStillGetsTheMessage()
+	{
+		GameClient.EventDelegate once = null;
+		once = data => GameClient.UnsubscribeEvent(once, "PVP_EVENT");
+		GameClient.SubscribeEvent(once, "PVP_EVENT");
+		GameClient.SubscribeEvent(data => Game.instance.gems = 7, "PVP_EVENT");
+		Run(Push("PVP_EVENT", ""), "frames 1");
+		Assert.Equal(7f, Game.instance.gems);
+	}
+
+	[Fact]
 	public void OverFiveOutstandingRepliesBlockTheScreenAndHoldTheQueueUntilTheyReturn()
 	{
 		Run("server down");

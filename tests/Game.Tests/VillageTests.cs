@@ -72,14 +72,18 @@ public class VillageTests : World
 	}
 
 	[Fact]
-	public void AFailedEnqueueKeepsTheChargeAndTheHeadWaits()
+	public void AFailedEnqueueIsRefundedAndAFailedFinishIsSentAgain()
 	{
 		Village(100);
 		Run("fail ENQUEUE_TROOP {\"error\":\"busy\"}");
 		Enqueue("buna");
 		Run("seconds 2");
-		Assert.Equal((75f, 1, 0f, true), (Game.instance.elixir, head.count, head.time, head.wait));
+		Assert.Equal((100f, 0), (Game.instance.elixir, barracks.trainingQueue.Count));
 		Assert.Equal(1f, GameObject.Find("LevelLoader/AlertPanel").GetComponent<AlertPanel>().alpha);
+		Run("reply ENQUEUE_TROOP {}", "fail FINISH_TROOP {\"error\":\"busy\"}");
+		Enqueue("buna");
+		Run("seconds 20.5", "reply FINISH_TROOP {}", "frames 4");
+		Assert.Equal((1, 0), (Game.instance.GetTroops(Unit("buna")), barracks.trainingQueue.Count));
 	}
 
 	[Fact]
@@ -114,6 +118,7 @@ public class VillageTests : World
 		Assert.Contains(eno, barracks.trainingQueue);
 		Run("frames 1");
 		Assert.DoesNotContain(eno, barracks.trainingQueue);
+		Assert.Equal(150f, Game.instance.elixir);
 		Run("fail DEQUEUE_TROOP {\"error\":{\"errorMessage\":\"barracks_no_troop_in_queue\"}}");
 		barracks.DequeueTroop(buna);
 		Run("frames 1");
