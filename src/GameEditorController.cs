@@ -162,7 +162,7 @@ public class GameEditorController : MonoBehaviour
         Ray ray = Camera.main.ScreenPointToRay(new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0));
         Vector3 pos = RayToGridPoint(ray);
         pos.y = 0;
-        GameObject newBuilding = (GameObject)Instantiate(buildingPrefab, pos, Quaternion.identity);
+        GameObject newBuilding = (GameObject)Instantiate(buildingPrefab, grid.transform.TransformPoint(pos), Quaternion.identity);
         GridObject gridObj = newBuilding.GetComponent<GridObject>();
         gridObj.SendMessage("EnterPassiveMode", SendMessageOptions.DontRequireReceiver);
         gridObj.transform.parent = grid.transform;
@@ -211,7 +211,8 @@ public class GameEditorController : MonoBehaviour
     {
         GridObject gridObject = GridCursor.instance.gridObject;
         GridCursor.instance.Detach ();
-        Destroy(gridObject.gameObject);
+        if(gridObject != null)
+            Destroy(gridObject.gameObject);
     }
 
     Vector3 GetCenteredGridPoint()
@@ -231,7 +232,7 @@ public class GameEditorController : MonoBehaviour
         // gives a distance of 20.
         float dist = -ray.origin.y / ray.direction.y;
         Vector3 p = ray.GetPoint(dist);
-        p = grid.transform.TransformPoint(p);
+        p = grid.transform.InverseTransformPoint(p);
         return p;
     }
 }

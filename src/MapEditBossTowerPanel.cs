@@ -124,8 +124,9 @@ public class MapEditBossTowerPanel : MonoBehaviour {
 	}
 
 	public void SkillNameInput(){
-		// Unlike the numeric handlers, this has no try block and throws when no tower is selected.
-		bossTower.skillName = skillNameInput.value;
+		if(bossTower != null) {
+			bossTower.skillName = skillNameInput.value;
+		}
 	}
 
 	public void RandomizeHeroToggle() {

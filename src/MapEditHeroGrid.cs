@@ -105,6 +105,8 @@ public class MapEditHeroGrid : PanelController, IHandleMessage<MapMessage> {
 			// Both new and existing heroes are set to full health with a synthCount of 4.
 			hero.FullHeal();
 			toggle.hero = hero;
+			if(playerHeroes)
+				toggle.toggle.value = GameEditorController.instance.map.heroes.Contains(hero);
 			toggleDict[hero.characterId] = toggle;
 		}
 		

@@ -103,9 +103,7 @@ public class MapEditHeroToggle : MonoBehaviour {
 	}
 
 	void UpdateLevelInput() {
-		// UpdateLevelInput writes "Lv 05" into the input, which OnLevelChange then fails to parse
-		// as an integer.
-		levelInput.value = hero == null ? "Lv --" : "Lv " + hero.level.ToString("00");
+		levelInput.value = hero == null ? "Lv --" : hero.level.ToString();
 	}
 
 	void UpdateLevelLabel() {
