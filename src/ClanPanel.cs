@@ -756,6 +756,7 @@ public class ClanPanel : AnimatedPanel
 					
 				},true);
 
+				noClanPanel.alpha = 1;
 				ShowJoinPanel();
 
 			} else {

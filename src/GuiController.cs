@@ -93,7 +93,7 @@ public class GuiController : MonoBehaviour
     IEnumerator Start()
     {
         // Wait for level loader to stop showing
-        while (LevelLoader.instance.isShowing()) {
+        while (LevelLoader.instance != null && LevelLoader.instance.isShowing()) {
             yield return null;
         }
 

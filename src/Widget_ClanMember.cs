@@ -180,6 +180,7 @@ public class Widget_ClanMember : MonoBehaviour
         {
           roleLabel.text = role;
           playerClanRole = role;
+          clanPanel.disableTouch.SetActive(false);
           menu.GetComponent<UIToggle>().value = false;
           popup.SetActive(false);
         }

@@ -122,13 +122,15 @@ public class Widget_MailEntry : MonoBehaviour
 		CharacterDefinition characterDef = CharacterDatabase.instance.GetCharacter (secretary);
 		
 		// Falls back to the takenoko database for secretaries not in the main one. If both lookups
-		// miss, the previous icon stays in place.
+		// miss, the icon is cleared.
 		if (characterDef == null) {
 			characterDef = CharacterDatabase.takenokoInstance.GetCharacter (secretary);
 		}
 		
 		if (characterDef != null) {
 			enemySecretary.sprite2D = characterDef.LoadIconSprite ();
+		} else {
+			enemySecretary.sprite2D = null;
 		}
 		
 		
@@ -149,6 +151,7 @@ public class Widget_MailEntry : MonoBehaviour
 		elixirLabel.text = elixir.ToString ();
 		darkElixirLabel.text = darkElixir.ToString ();
 		
+		leagueIcon.gameObject.SetActive (true);
 		switch (leagueName) {
 
 			case "Bronze":
@@ -175,8 +178,7 @@ public class Widget_MailEntry : MonoBehaviour
 				break;
 
 			default:
-				// An unknown league hides the icon. No case turns it back on, so a reused entry
-				// stays hidden after that.
+				// An unknown league hides the icon; it is shown again above on the next call.
 				leagueIcon.gameObject.SetActive (false);
 				break;
 
@@ -255,8 +257,9 @@ public class Widget_MailEntry : MonoBehaviour
 		}
 		
 		
-		// Stars are hidden from the right and centre inward. Nothing here sets alpha back to 1, so
-		// this depends on every star starting out visible.
+		// Stars are hidden from the right and centre inward, after all are shown again for a reused
+		// entry.
+		starLeft.alpha = starRight.alpha = starCenter.alpha = 1f;
 		switch (stars) {
 		
 		case 0:

@@ -84,9 +84,11 @@ public class Widget_VirtualGoodEntry : MonoBehaviour
 		BusyPanel.Block ();
 		
 		// Consumes one unit. The busy panel is unblocked only inside the callback, so the UI stays
-		// blocked until a response arrives.
+		// blocked until a response arrives; a refused request shows the server error alert.
 		new ConsumeVirtualGoodRequest().SetQuantity(1).SetShortCode(itemShortCode).Send((response) => {
 		
+			if (response.HasErrors)
+				AlertPanel.LocalizedShow("alertServerError", "alertServerErrorText", null, false);
 			GuiController.instance.itemPanel.FetchData ();
 			
 			BusyPanel.Unblock ();

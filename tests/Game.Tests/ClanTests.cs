@@ -99,6 +99,22 @@ public class ClanTests : World
 		Assert.Equal(new[] { true, false, true, true, true }, rows.Select(r => r.menu.activeSelf));
 	}
 
+	[Fact]
+	public void AFailedJoinReturnsToTheJoinList()
+	{
+		Run("reply CLANS_GET {\"scriptData\":{\"type\":\"CLANS_GET\",\"clanArray\":[" + Clan("t1") + "]}}", Tap(Panel, "Show"), "frames 2", Tap(Panel, "ClanItemSelected") + " \"" + Listed + "\"",
+			"fail JoinTeamRequest {\"error\":\"full\"}", Tap(Panel, "JoinClan"), Tap(Alert, "Ok"), "frames 3");
+		Assert.Equal((1f, 0f), (clan.noClanPanel.alpha, clan.joinClanInfoPanel.alpha));
+	}
+
+	[Fact]
+	public void OwnClanSortsMembersByTrophiesAndAnAcceptedRoleChangeFreesTheScreen()
+	{
+		Run(MyTeams("Owner", true).Replace("]}]", "," + Person("m", 600) + "]}]"), Tap(Panel, "Show"), "frames 10", Tap(Member + "/menu", "OnClick"), Tap(Member, "UpdatePlayerClanRole") + " Leader", "frames 1");
+		Assert.Equal(new[] { "800", "600", "500" }, clan.grid.GetComponentsInChildren<Widget_ClanMember>().Select(r => r.trophiesLabel.text));
+		Assert.False(clan.disableTouch.activeSelf);
+	}
+
 	[Theory]
 	[InlineData("Owner", true, "edit mail drop")]
 	[InlineData("Leader", false, "edit mail leave")]

@@ -187,6 +187,14 @@ public class MenuTests : World
 		Assert.Equal(1f, LevelLoader.instance.loadTransitionPanel.alpha);
 	}
 
+	[Fact]
+	public void MainWithoutALevelLoaderStartsAtHome()
+	{
+		UnityEngine.Object.Destroy(LevelLoader.instance.gameObject);
+		Run("frames 1", "load Main", "frames 5");
+		Assert.Equal(new PanelController[] { Gui.homePanel }, Gui.panelStack);
+	}
+
 	const string League = "{\"scriptData\":{\"type\":\"LEAGUE_GET\",\"leagueArray\":[{\"name\":\"Bronze\",\"divisions\":[0,100],\"divisionBonus\":" +
 		"{\"division1\":{\"gold\":20,\"elixir\":20,\"darkElixir\":0},\"division2\":{\"gold\":10,\"elixir\":10,\"darkElixir\":0}}},{\"name\":\"Silver\"," +
 		"\"divisions\":[300],\"divisionBonus\":{\"division1\":{\"gold\":60,\"elixir\":50,\"darkElixir\":2}}}],\"playerLeagueData\":{\"trophies\":150.4}," +
@@ -285,6 +293,18 @@ public class MenuTests : World
 		Assert.False(BusyPanel.blocked);
 		Assert.Equal("ConsumeVirtualGoodRequest gem_500 {\"quantity\":1}\nLogEventRequest GET_PLAYER_VIRTUAL_GOOD {}", Sent());
 		Assert.Equal("ジェム500|1|mark_jem_64|True", Rows()[0]);
+	}
+
+	[Fact]
+	public void AFailedItemUseShowsTheServerErrorAlert()
+	{
+		Run(Goods + "\"gem_500\":2}}}", "fail ConsumeVirtualGoodRequest {\"error\":\"NOT_OWNED\"}");
+		Tap("", "PushHomePanel", Panel("ItemPanel"));
+		Run("frames 10");
+		Gui.itemPanel.itemGrid.GetComponentInChildren<Widget_VirtualGoodEntry>().UseItem();
+		Run("frames 2");
+		Assert.Equal("エラー", AlertTitle());
+		Assert.False(BusyPanel.blocked);
 	}
 
 	[Fact]

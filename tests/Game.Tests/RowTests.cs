@@ -23,9 +23,9 @@ public class RowTests : World
 	string Tap(string path, string method, params object[] args) { return Run("call \"" + path + "\" " + method + " " + string.Join(" ", args)); }
 	static string Labels(string path) { return string.Join("|", GameObject.Find(path).GetComponentsInChildren<UILabel>().Select(l => l.text)); }
 
-	string Battle(string league, int trophies, string clan, int stars, bool won)
+	string Battle(string league, int trophies, string clan, int stars, bool won, string secretary = "yui")
 	{
-		return Tap(Mail + "MailEntry", "SetInfo", "Bob", "yui", "p9", league, Ago(7300), clan, "mark_clan_002",
+		return Tap(Mail + "MailEntry", "SetInfo", "Bob", secretary, "p9", league, Ago(7300), clan, "mark_clan_002",
 			"[{\"characterId\":\"kaede\",\"level\":4},{\"characterId\":\"takenoko_b\",\"level\":2}]", "{\"buna\":5,\"archer\":3}", "{\"buna\":2}",
 			trophies, 1500, 900, 30, won.ToString(), stars, 0.456, "false");
 	}
@@ -57,6 +57,16 @@ public class RowTests : World
 		Assert.Equal(new object[] { sign, icon, iconShown, clanShown, result },
 			new object[] { Row<UILabel>(Mail + "MailEntry/trophiesLabel").text, leagueIcon.GetComponent<UISprite>().spriteName,
 				leagueIcon.activeSelf, Row<UILabel>(Mail + "MailEntry/clanNameLabel").text, Row<Widget_MailEntry>(Mail + "MailEntry").resultLabel.text });
+	}
+
+	[Fact]
+	public void AReusedBattleRowShowsItsStarsAndLeagueIconAndNoStaleSecretary()
+	{
+		Battle("Wood", 5, "Elms", 0, false);
+		Battle("Gold", 5, "Elms", 3, true, "nobody");
+		Assert.Equal(new[] { 1f, 1f, 1f }, new[] { "starLeft", "starRight", "starCenter" }.Select(s => Row<UISprite>(Mail + "MailEntry/" + s).alpha));
+		Assert.True(GameObject.Find(Mail + "MailEntry").transform.Find("leagueIcon").gameObject.activeSelf);
+		Assert.Null(Row<UI2DSprite>(Mail + "MailEntry/enemySecretary").sprite2D);
 	}
 
 	[Fact]
