@@ -249,7 +249,10 @@ namespace Player
 			int n = parts.Length - 1;
 			object value;
 			if (parts[0].Contains('/'))
-				value = Find(parts[0]).GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == parts[n = 1]) ?? throw new ArgumentException("no " + parts[1] + " on " + parts[0]);
+			{
+				n = 1;
+				value = Find(parts[0]).GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == parts[1]) ?? throw new ArgumentException("no " + parts[1] + " on " + parts[0]);
+			}
 			else
 			{
 				while (n >= 1 && FindType(string.Join(".", parts.Take(n))) == null)

@@ -6,7 +6,7 @@ using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 17 and 18: the online battle from the match to its end, the battle replay, and the rules they rest on.</summary>
+/// <summary>The online battle from the match to its end, the battle replay, and the rules they rest on.</summary>
 public class BattleTests : World
 {
 	const string Grid = "OnlinePlayerAttack/Grid/";

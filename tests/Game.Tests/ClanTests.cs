@@ -3,7 +3,7 @@ using GameSparks;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 6: ClanPanel and Widget_ClanMember in the Main scene.</summary>
+/// <summary>ClanPanel and Widget_ClanMember in the Main scene.</summary>
 public class ClanTests : World
 {
 	const string Panel = "UI Root/ClanPanel", Alert = "LevelLoader/AlertPanel", NoClan = Panel + "/noClanPanel/",

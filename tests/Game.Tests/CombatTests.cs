@@ -3,7 +3,7 @@ using OBREZA;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 15 and 16: the defence towers and the boss tower against units placed in an online battle.</summary>
+/// <summary>The defence towers and the boss tower against units placed in an online battle.</summary>
 public class CombatTests : World
 {
 	const string Controller = "OnlinePlayerAttack";

@@ -3,10 +3,10 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 19: the map editor (GameEditorController and its panels in EditorGui).</summary>
+/// <summary>The map editor (GameEditorController and its panels in EditorGui).</summary>
 public class EditorTests : World
 {
-	const string Editor = "MapEditor", Boss = "EditorGui/BossTowerPanel/", Heroes = "EditorGui/PlayerHeroPanel/Heroes/", Altars = "EditorGui/AltarPanel/Heroes/";
+	const string Boss = "EditorGui/BossTowerPanel/", Heroes = "EditorGui/PlayerHeroPanel/Heroes/", Altars = "EditorGui/AltarPanel/Heroes/";
 	readonly string file = Path.GetTempFileName();
 
 	public EditorTests()

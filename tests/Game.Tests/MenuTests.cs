@@ -7,7 +7,7 @@ using GameSparks.Core;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 3, 5, 7, 8, 9 and 10: backend messages and requests, menu navigation, league table, leaders, items, medal exchange.</summary>
+/// <summary>Backend messages and requests, menu navigation, league table, leaders, items, medal exchange.</summary>
 public class MenuTests : World
 {
 	const string Alert = "LevelLoader/AlertPanel";

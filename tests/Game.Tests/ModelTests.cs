@@ -4,7 +4,7 @@ using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The data model the jobs rest on: charging, troops, flags, maps, unit properties and heroes.</summary>
+/// <summary>The data model the game rests on: charging, troops, flags, maps, unit properties and heroes.</summary>
 public class ModelTests : World
 {
 	static UnitDefinition Unit(string id) { return UnitDatabase.instance.GetUnitById(id); }

@@ -6,7 +6,7 @@ using GameObject = UnityEngine.GameObject;
 using Color = UnityEngine.Color;
 using PlayerPrefs = UnityEngine.PlayerPrefs;
 
-/// <summary>Jobs 11, 12 and 13: the list rows and views placed in the Main scene, and GameConfig's time formats.</summary>
+/// <summary>The list rows and views placed in the Main scene, and GameConfig's time formats.</summary>
 public class RowTests : World
 {
 	const string Mail = "UI Root/MailPanel/", Chat = "UI Root/ChatPanel/";

@@ -4,7 +4,7 @@ using GameSparks;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 1, 2 and 4: LevelLoader's start-up, sign-in and registration, and the messages of a defence while away.</summary>
+/// <summary>LevelLoader's start-up, sign-in and registration, and the messages of a defence while away.</summary>
 public class StartupTests : World
 {
 	const string Alert = "LevelLoader/AlertPanel", Register = "LevelLoader/Register/";

@@ -5,10 +5,10 @@ using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 14: barracks training troops for the village's army camps.</summary>
+/// <summary>Barracks training troops for the village's army camps.</summary>
 public class VillageTests : World
 {
-	const string B = "Main/Grid/barracks_2";
+	const string BarracksPath = "Main/Grid/barracks_2";
 
 	public VillageTests()
 	{
@@ -17,7 +17,7 @@ public class VillageTests : World
 
 	static string Sent() { return string.Join("\n", Backend.TakeSent()); }
 	static UnitDefinition Unit(string id) { return UnitDatabase.instance.GetUnitById(id); }
-	static Barracks barracks { get { return GameObject.Find(B).GetComponent<Barracks>(); } }
+	static Barracks barracks { get { return GameObject.Find(BarracksPath).GetComponent<Barracks>(); } }
 	static TrainingQueueItem head { get { return barracks.PeekTroopQueue(); } }
 
 	/// <summary>The village: a town hall, a barracks (uniqueId 2), army camps and the player's elixir.</summary>
@@ -40,11 +40,11 @@ public class VillageTests : World
 	public void EnqueueChargesStacksRefusesWhenShortAndTrainsATroopForTheCamp()
 	{
 		Village(80);
-		Assert.Equal(new Vector3(5.5f, 0, 5.5f), GameObject.Find(B).transform.position);
-		Run("call " + B + " OnClick", "frames 1");
+		Assert.Equal(new Vector3(5.5f, 0, 5.5f), GameObject.Find(BarracksPath).transform.position);
+		Run("call " + BarracksPath + " OnClick", "frames 1");
 		Assert.Equal((barracks.gridObject, "kinokonouen_1"), (GridObject.GetSelection().Single(), GameObject.Find("UI Root/Tutorial").GetComponent<UISprite>().spriteName));
-		string said = Run("call " + B + " EnqueueTroop buna", "call " + B + " EnqueueTroop buna", "call " + B + " EnqueueTroop eno",
-			"get Game.instance.elixir", "get " + B + ".Barracks.trainingQueue.Count", "frames 1");
+		string said = Run("call " + BarracksPath + " EnqueueTroop buna", "call " + BarracksPath + " EnqueueTroop buna", "call " + BarracksPath + " EnqueueTroop eno",
+			"get Game.instance.elixir", "get " + BarracksPath + ".Barracks.trainingQueue.Count", "frames 1");
 		Assert.StartsWith("True\nTrue\nFalse\n30\n1\n", said.Replace("\r", ""));
 		Assert.Equal(2, Sent().Split('\n').Count(s => s == "LogEventRequest ENQUEUE_TROOP {\"ENQUEUE_TROOP_DATA\":{\"uniqueId\":2,\"troopType\":\"buna\"}}"));
 		Run("seconds 20.1");
@@ -91,14 +91,14 @@ public class VillageTests : World
 	{
 		Village(100);
 		Enqueue("buna");
-		Run("fail BARRACKS_BOOST {\"error\":\"busy\"}", "call " + B + " Boost", "frames 1");
+		Run("fail BARRACKS_BOOST {\"error\":\"busy\"}", "call " + BarracksPath + " Boost", "frames 1");
 		Assert.Equal((0f, "UI Error"), (barracks.boostTimeLeft, MasterAudio.playedSounds.Last()));
-		Run("reply BARRACKS_BOOST {}", "call " + B + " Boost", "frames 1");
+		Run("reply BARRACKS_BOOST {}", "call " + BarracksPath + " Boost", "frames 1");
 		float before = head.time;
 		Run("seconds 5");
 		Assert.Equal(10f, head.time - before, 1);
 		Assert.Equal(7195f, barracks.boostTimeLeft, 0);
-		Assert.NotNull(GameObject.Find(B + "/BarracksBoost(Clone)"));
+		Assert.NotNull(GameObject.Find(BarracksPath + "/BarracksBoost(Clone)"));
 		Assert.True(barracks.gridObject.artRootAnimation.IsPlaying("SpeedUp"));
 	}
 
@@ -138,7 +138,7 @@ public class VillageTests : World
 		Run("seconds 0.3");
 		Assert.Contains("FINISH_TROOP", Sent());
 		Assert.Equal(20, Game.instance.troops);
-		Run("reply FINISH_TROOP_NOW {\"scriptData\":{\"playerTroops\":{\"buna\":\"3\"}}}", "call " + B + " FinishTrainingNow", "frames 1");
+		Run("reply FINISH_TROOP_NOW {\"scriptData\":{\"playerTroops\":{\"buna\":\"3\"}}}", "call " + BarracksPath + " FinishTrainingNow", "frames 1");
 		Assert.Equal((3, 0), (Game.instance.GetTroops(Unit("buna")), barracks.trainingQueue.Count));
 		Assert.Equal(19 + 3, Object.FindObjectsOfType<Troop>().Length);
 	}
