@@ -17,7 +17,7 @@ public class BaseAbility : MonoBehaviour {
    /// <summary>
    /// Time left on the cooldown; the ability is ready once it reaches zero or below.
    /// </summary>
-   protected float mq;
+   protected float _cooldownTimer;
    protected bool _running = false;
 
    public Character character {
@@ -106,7 +106,7 @@ public class BaseAbility : MonoBehaviour {
 
    public virtual bool IsReady {
       get {
-         return mq <= 0;
+         return _cooldownTimer <= 0;
       }
    }
 
@@ -120,11 +120,11 @@ public class BaseAbility : MonoBehaviour {
    {
    	// Fraction of the cooldown still left, clamped to 0..1, for display; with cooldown 2 and 0.5
    	// left it gives 0.25.
-   	get { return Mathf.Clamp01(mq / cooldown); }
+   	get { return Mathf.Clamp01(_cooldownTimer / cooldown); }
    }
 
    public void StartCooldown() {
-      mq = cooldown;
+      _cooldownTimer = cooldown;
    }
 
    public virtual void UpdateWillSkillDef( SkillDefinition def )
@@ -138,8 +138,8 @@ public class BaseAbility : MonoBehaviour {
 
    protected virtual void Update ()
    {
-      if( mq > 0) {
-         mq -= GameTime.deltaTime;
+      if( _cooldownTimer > 0) {
+         _cooldownTimer -= GameTime.deltaTime;
       }
    }
    public void Cancel() {
@@ -156,7 +156,7 @@ public class BaseAbility : MonoBehaviour {
       // trigger time, not when Run ends.
       if( IsReady && !IsRunning )
       {
-         mq = cooldown;
+         _cooldownTimer = cooldown;
          StartCoroutine("DoRun");
          triggered = true;
       }

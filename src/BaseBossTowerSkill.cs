@@ -226,7 +226,7 @@ public class BaseBossTowerSkill : SpawnPoolAbility {
         
         List<Character> allCharacters = Character.AllInstances;
         // A new list is built on every call, scanning every character.
-        List<Character> withingRange = new List<Character>();
+        List<Character> withinRange = new List<Character>();
         foreach (Character c in allCharacters)
         {
 
@@ -251,10 +251,10 @@ public class BaseBossTowerSkill : SpawnPoolAbility {
             if (distanceSqr <= maxDistanceSqr)
             {
 
-                withingRange.Add(c);
+                withinRange.Add(c);
             }
         }
-        return withingRange;
+        return withinRange;
 
     }
 
@@ -267,7 +267,7 @@ public class BaseBossTowerSkill : SpawnPoolAbility {
         // Move to Update if there are perfomance issues
 
         List<Character> allCharacters = Character.AllInstances;
-        List<Character> withingRange = new List<Character>();
+        List<Character> withinRange = new List<Character>();
         foreach (Character c in allCharacters)
         {
 
@@ -292,10 +292,10 @@ public class BaseBossTowerSkill : SpawnPoolAbility {
             if (distanceSqr <= maxDistanceSqr && distanceSqr >= minDistanceSqr)
             {
                
-                withingRange.Add(c);
+                withinRange.Add(c);
             }
         }
-        return withingRange;
+        return withinRange;
 
     }
 

@@ -100,7 +100,7 @@ public class BeamAttack : BaseAbility {
    }
 
    Camera _beamCamera;
-   Transform[] effect = new Transform[5];
+   Transform[] hitEffects = new Transform[5];
    protected override void Update ()
    {
       base.Update();
@@ -138,11 +138,11 @@ public class BeamAttack : BaseAbility {
                targetOffset = box.center;
             }
 
-            if (effect[i] == null)
+            if (hitEffects[i] == null)
             {
-               // Hit effects are pooled once per beam slot and reused; effect holds 5 slots, so
+               // Hit effects are pooled once per beam slot and reused; hitEffects holds 5 slots, so
                // more than 5 beams would overflow it.
-               effect[i] = PoolManager.Pools["main"].Spawn("InfernoTower_BeamHit", target.position, Quaternion.Euler(-90f, 0f, 0f));
+               hitEffects[i] = PoolManager.Pools["main"].Spawn("InfernoTower_BeamHit", target.position, Quaternion.Euler(-90f, 0f, 0f));
             }
 
             Vector3 targetPt = target.position + targetOffset;
@@ -177,14 +177,14 @@ public class BeamAttack : BaseAbility {
             beams[i].SetPosition(0, sourcePt);
             beams[i].SetPosition(1, beamHitPoint);
 
-            effect[i].position = particleHitPoint;
+            hitEffects[i].position = particleHitPoint;
 
             if( beams[i].gameObject.activeSelf == false ) {
                beams[i].gameObject.SetActive( true );
             }
 
-            if( effect[i].gameObject.activeSelf == false ) {
-               effect[i].gameObject.SetActive( true );
+            if( hitEffects[i].gameObject.activeSelf == false ) {
+               hitEffects[i].gameObject.SetActive( true );
             }
 
             // Texture tiling follows beam length so the texture is not stretched: a 12.5 unit
@@ -198,9 +198,9 @@ public class BeamAttack : BaseAbility {
          for (int i = targets.Count; i < beams.Length; i++)
          {
             beams[i].gameObject.SetActive(false);
-            if (effect[i] != null)
+            if (hitEffects[i] != null)
             {
-               effect[i].gameObject.SetActive(false);
+               hitEffects[i].gameObject.SetActive(false);
             }
          }
       }
@@ -213,13 +213,13 @@ public class BeamAttack : BaseAbility {
 
    private void OnDisable()
    {
-      for (int i = 0; i < effect.Length; i++)
+      for (int i = 0; i < hitEffects.Length; i++)
       {
-         if (effect[i] != null)
+         if (hitEffects[i] != null)
          {
             // Pooled effects go back to the pool, and Update spawns them again once enabled.
-            if (PoolManager.Pools.ContainsKey("main")) PoolManager.Pools["main"].Despawn(effect[i]);
-            effect[i] = null;
+            if (PoolManager.Pools.ContainsKey("main")) PoolManager.Pools["main"].Despawn(hitEffects[i]);
+            hitEffects[i] = null;
          }
       }
    }
@@ -268,11 +268,11 @@ public class BeamAttack : BaseAbility {
          beams[i].gameObject.SetActive( false );
       }
 
-      for( int i = 0; i < effect.Length; i++ )
+      for( int i = 0; i < hitEffects.Length; i++ )
       {
-         if( effect[i] != null )
+         if( hitEffects[i] != null )
          {
-            effect[i].gameObject.SetActive( false );
+            hitEffects[i].gameObject.SetActive( false );
          }
       }
    }

@@ -237,10 +237,10 @@ public class ClanPanel : AnimatedPanel
 
 		// Old results are destroyed before the request is sent, so the grid stays empty until the
 		// reply arrives.
-		WidgetClanListItem[] clanLists = targetGrid.GetComponentsInChildren<WidgetClanListItem>();
+		WidgetClanListItem[] oldItems = targetGrid.GetComponentsInChildren<WidgetClanListItem>();
 
-		foreach (WidgetClanListItem clanList in clanLists) {
-			Destroy (clanList.gameObject);
+		foreach (WidgetClanListItem oldItem in oldItems) {
+			Destroy (oldItem.gameObject);
 		}
 
 		GSRequestData data = new GSRequestData();
@@ -528,13 +528,13 @@ public class ClanPanel : AnimatedPanel
 
 
 
-					JSONNode tempClanRoleJson = members[i]["scriptData"]["clanRole"];
+					JSONNode clanRoleJson = members[i]["scriptData"]["clanRole"];
 					// A member with no stored role is shown as "Member".
-					if(string.IsNullOrEmpty(tempClanRoleJson))
+					if(string.IsNullOrEmpty(clanRoleJson))
 					{
-						tempClanRoleJson = "Member";
+						clanRoleJson = "Member";
 					}
-					clanMember.playerClanRole = tempClanRoleJson;
+					clanMember.playerClanRole = clanRoleJson;
 					clanMember.clanId = teamId;
 
 					string medalName = "mark_medal_72";
@@ -892,21 +892,21 @@ public class ClanPanel : AnimatedPanel
 				//sort by trophies
 				for (int i=0;i<members.Count-1;i++)
 				{
-					JSONNode leagueJson2 = members[i]["scriptData"]["league"];
+					JSONNode memberLeagueJson = members[i]["scriptData"]["league"];
 					float trophies = 0;
-					if(leagueJson2 != null)
+					if(memberLeagueJson != null)
 					{
-						trophies = leagueJson2["trophies"].AsFloat;
+						trophies = memberLeagueJson["trophies"].AsFloat;
 					}
 					
 					for (int j=i+1;j<members.Count;j++)
 					{
-						JSONNode leagueJson22 = members[j]["scriptData"]["league"];
+						JSONNode otherLeagueJson = members[j]["scriptData"]["league"];
 						
 						float trophies2 = 0;
-						if(leagueJson22 != null)
+						if(otherLeagueJson != null)
 						{
-							trophies2 = leagueJson22["trophies"].AsFloat;
+							trophies2 = otherLeagueJson["trophies"].AsFloat;
 						}
 						
 						if(trophies < trophies2)
@@ -932,11 +932,11 @@ public class ClanPanel : AnimatedPanel
 					
 					Widget_ClanMember clanMember = temp.GetComponent<Widget_ClanMember> ();
 					
-					JSONNode leagueJson2 = members [i] ["scriptData"] ["league"];
+					JSONNode memberLeagueJson = members [i] ["scriptData"] ["league"];
 					
 					float trophies = 0;
-					if (leagueJson2 != null) {
-						trophies = leagueJson2 ["trophies"].AsFloat;
+					if (memberLeagueJson != null) {
+						trophies = memberLeagueJson ["trophies"].AsFloat;
 					}
 					
 					// The total counts the sorted members, with 0 for anyone without league data.
@@ -1029,7 +1029,7 @@ public class ClanPanel : AnimatedPanel
 		
 		// The old list items are gathered before new ones are added and destroyed afterwards, as
 		// in GetMyTeamsRequest.
-		WidgetClanListItem[] clanList = joinClanGrid.GetComponentsInChildren<WidgetClanListItem> ();
+		WidgetClanListItem[] oldItems = joinClanGrid.GetComponentsInChildren<WidgetClanListItem> ();
 		JSONNode responseJson = JSON.Parse(data.JSON);
 
 		clans = responseJson["clanArray"];
@@ -1047,9 +1047,9 @@ public class ClanPanel : AnimatedPanel
 			clanListItem.GetComponent<UIButton>().enabled=true;
 		}
 		
-		foreach (WidgetClanListItem list in clanList)
+		foreach (WidgetClanListItem oldItem in oldItems)
 		{
-			Destroy(list.gameObject);
+			Destroy(oldItem.gameObject);
 		}
 	}
 	

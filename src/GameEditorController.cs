@@ -142,15 +142,15 @@ public class GameEditorController : MonoBehaviour
         }
 
         Debug.Log("Spawning " + mapObject.idString);
-        GameObject obj = (GameObject)Instantiate(buildingDef.prefab, Vector3.zero, Quaternion.identity);
-        GridObject gridObject = obj.GetComponent<GridObject>();
+        GameObject buildingObject = (GameObject)Instantiate(buildingDef.prefab, Vector3.zero, Quaternion.identity);
+        GridObject gridObject = buildingObject.GetComponent<GridObject>();
         gridObject.transform.parent = grid.transform;
         // Map coordinates mark the corner, so the object is offset by half its size. A 2x2
         // building at (10,10) sits at (11, 0.01, 11) before snapping.
         gridObject.transform.localPosition = new Vector3(mapObject.x + (gridObject.size.x * 0.5f), 0.01f, mapObject.y + (gridObject.size.y * 0.5f));
         gridObject.SnapToGrid();
 
-        obj.SendMessage("EnterPassiveMode", SendMessageOptions.DontRequireReceiver);
+        buildingObject.SendMessage("EnterPassiveMode", SendMessageOptions.DontRequireReceiver);
 
         gridObject.mapObject = mapObject;
 

@@ -247,10 +247,10 @@ public class GuiController : MonoBehaviour
         }
 
         // Grab last panel in the stack
-        PanelController poopedPanel = panelStack.Pop();
-        if (poopedPanel != null) {
-            poopedPanel.PanelDidPop();
-            HidePanel(poopedPanel);
+        PanelController poppedPanel = panelStack.Pop();
+        if (poppedPanel != null) {
+            poppedPanel.PanelDidPop();
+            HidePanel(poppedPanel);
         }
 
         // Grab the newly exposed panel (on top)

@@ -100,9 +100,9 @@ public class LeaguePanel : AnimatedPanel
                 {
                     if (i < leagueArray.Count - 1)
                     {
-                        JSONArray innerArray = leagueArray[(i + 1)]["divisions"].AsArray;
+                        JSONArray nextDivisionsArray = leagueArray[i + 1]["divisions"].AsArray;
                         lowVal = divisionsArray[j];
-                        highVal = innerArray[0];
+                        highVal = nextDivisionsArray[0];
                     }
                     else
                     {
@@ -140,9 +140,9 @@ public class LeaguePanel : AnimatedPanel
                 // Divisions are numbered in reverse of array order. With three divisions, j = 0 is
                 // division 3 and j = 2 is division 1; this number picks both the name key and the
                 // bonus entry.
-                int num = divisionsArray.Count - j;
+                int divisionNumber = divisionsArray.Count - j;
 
-                string leagueName = leagueArray[i]["name"] + (divisionsArray.Count - j).ToString();
+                string leagueName = leagueArray[i]["name"] + divisionNumber.ToString();
 
                 go.SetActive(true);
                 go.transform.parent = leagueGrid;
@@ -153,9 +153,9 @@ public class LeaguePanel : AnimatedPanel
                 Language.Get(leagueName, "LeagueName"),
                 lowVal,
                 highVal,
-                leagueArray[i]["divisionBonus"]["division" + num]["gold"],
-                leagueArray[i]["divisionBonus"]["division" + num]["elixir"],
-                leagueArray[i]["divisionBonus"]["division" + num]["darkElixir"]);
+                leagueArray[i]["divisionBonus"]["division" + divisionNumber]["gold"],
+                leagueArray[i]["divisionBonus"]["division" + divisionNumber]["elixir"],
+                leagueArray[i]["divisionBonus"]["division" + divisionNumber]["darkElixir"]);
 
                 go.GetComponent<Widget_LeagueEntry>().leagueName = leagueArray[i]["name"].Value;
             }

@@ -91,13 +91,13 @@ public class LoadingPanel : PanelController
     public void RandomizeContents()
     {
         CharacterDefinition characterDef = new CharacterDefinition();
-        bool shouldChooseNew = false;
-        while (!shouldChooseNew)
+        bool foundDisplayable = false;
+        while (!foundDisplayable)
         {
             characterDef = CharacterDatabase.instance.characters[UnityEngine.Random.Range(0, CharacterDatabase.instance.characters.Count)];
             // Kept for PlayVoice and StopVoice, which act on the last character shown.
             charDef = characterDef;
-            shouldChooseNew = characterDef.canDisplayOnLoadingScreen;
+            foundDisplayable = characterDef.canDisplayOnLoadingScreen;
         }
 
         characterImage.sprite2D = characterDef.LoadMainSprite();

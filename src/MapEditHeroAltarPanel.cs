@@ -18,15 +18,15 @@ public class MapEditHeroAltarPanel : MonoBehaviour {
 	{
 		if (heroGrid != null) {
 			if (GridObject.HasSelection) {
-				GridObject obj = GridObject.GetSelection () [0];
-				if (obj.mapObject.metadata.ContainsKey ("heroId")) {
-					string id = obj.mapObject.metadata ["heroId"];
+				GridObject selected = GridObject.GetSelection () [0];
+				if (selected.mapObject.metadata.ContainsKey ("heroId")) {
+					string id = selected.mapObject.metadata ["heroId"];
 					if (heroGrid.toggleDict.ContainsKey (id)) {
 						MapEditHeroToggle heroToggle = heroGrid.toggleDict [id];
 						int level = 1;
 						// A heroLevel entry that is missing or can't be parsed falls back to level
 						// 1.
-						if(obj.mapObject.metadata.ContainsKey ("heroLevel")&& !int.TryParse (obj.mapObject.metadata ["heroLevel"], out level)){
+						if(selected.mapObject.metadata.ContainsKey ("heroLevel")&& !int.TryParse (selected.mapObject.metadata ["heroLevel"], out level)){
 							level = 1;
 						}
 						heroToggle.level = level;
@@ -49,17 +49,17 @@ public class MapEditHeroAltarPanel : MonoBehaviour {
 		// place.
 		if (toggle.value && heroToggle != null) {
 			if (GridObject.HasSelection) {
-				GridObject obj = GridObject.GetSelection () [0];
-				obj.mapObject.metadata ["heroId"] = heroToggle.hero.characterId;
-				obj.mapObject.metadata ["heroLevel"] = heroToggle.hero.level.ToString();
-                if (obj.GetComponent<HeroAltar>() != null) {
-                    HeroAltar altar = obj.GetComponent<HeroAltar>();
+				GridObject selected = GridObject.GetSelection () [0];
+				selected.mapObject.metadata ["heroId"] = heroToggle.hero.characterId;
+				selected.mapObject.metadata ["heroLevel"] = heroToggle.hero.level.ToString();
+                if (selected.GetComponent<HeroAltar>() != null) {
+                    HeroAltar altar = selected.GetComponent<HeroAltar>();
                     altar.OnSelectedHero();
                 } else {
                     // Any selection that is not an altar is assumed to be a clan castle. For other
                     // objects this throws.
-                    OBREZA.ClanCastle cc = obj.GetComponent<OBREZA.ClanCastle>();
-                    cc.OnSelectedHero();
+                    OBREZA.ClanCastle clanCastle = selected.GetComponent<OBREZA.ClanCastle>();
+                    clanCastle.OnSelectedHero();
                 }
 			}
 		}

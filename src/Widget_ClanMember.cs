@@ -44,10 +44,10 @@ public class Widget_ClanMember : MonoBehaviour
   public string     subLeader = "Sub-Leader";
   public string     member = "Member";
 
-  public void SetInfo(string name, string note, string iconSprite)
+  public void SetInfo(string name, string trophies, string iconSprite)
   {
     nameLabel.text    = name;
-    trophiesLabel.text   = note;
+    trophiesLabel.text   = trophies;
     icon.spriteName   = iconSprite;
     roleLabel.text    = playerClanRole;
   }

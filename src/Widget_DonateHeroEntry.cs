@@ -23,14 +23,14 @@ public class Widget_DonateHeroEntry : MonoBehaviour
 
   }
 
-  public void SetInfo(string uniqueId, int Level, string idString = "")
+  public void SetInfo(string uniqueId, int heroLevel, string idString = "")
   {
     // GetCharacter must find idString; a missing hero would fail on LoadIconSprite.
     CharacterDefinition character = CharacterDatabase.instance.GetCharacter(idString);
     heroImage.sprite2D = character.LoadIconSprite();
     heroIdString = idString;
     heroUniqueId = uniqueId;
-    level.text = "Lv." + Level;
+    level.text = "Lv." + heroLevel;
 
     // Ranks R, SR and SSR show 1 to 3 stars; any other rank leaves the stars as they were.
     switch (character.rankId)

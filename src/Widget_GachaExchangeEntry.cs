@@ -123,8 +123,8 @@ public class Widget_GachaExchangeEntry : MonoBehaviour
 			{
 				HeroInstance hero = new HeroInstance();
 				// The node is re-parsed from its text so the hero reads its own copy.
-				SimpleJSON.JSONNode obj = SimpleJSON.JSON.Parse(heroInstanceData.ToString());
-				hero.FromJSON(obj);
+				SimpleJSON.JSONNode heroJson = SimpleJSON.JSON.Parse(heroInstanceData.ToString());
+				hero.FromJSON(heroJson);
 				Game.instance.heroes.Add(hero);
 			}
 

@@ -242,13 +242,13 @@ public class Widget_MailEntry : MonoBehaviour
 			troopLogEntry.gameObject.SetActive (true);
 			troopLogEntry.transform.parent = troopGrid.transform;
 			troopLogEntry.transform.localScale = Vector3.one;
-			int _temp = 1;
+			int troopLevel = 1;
 			// A troop with no level entry is shown as level 1.
 			if (troopsLevel.dict.ContainsKey(key))
 			{
-				_temp = troopsLevel[key].AsInt;
+				troopLevel = troopsLevel[key].AsInt;
 			}
-			troopLogEntry.SetInfo (key , troops [key].AsInt , _temp);
+			troopLogEntry.SetInfo (key , troops [key].AsInt , troopLevel);
 			++i;
 		}
 		troopGrid.repositionNow = true;

@@ -71,8 +71,8 @@ namespace OBREZA
             if( mapObject != null ) {
                level = mapObject.level;
             }
-            float wallAttackRange = gridObject.unitDefinition.GetProperty( UnitPropertyType.AttackRange, level );
-            targetTracker.range = new Vector3( wallAttackRange, wallAttackRange, wallAttackRange );
+            float attackRange = gridObject.unitDefinition.GetProperty( UnitPropertyType.AttackRange, level );
+            targetTracker.range = new Vector3( attackRange, attackRange, attackRange );
          }
       }
 
@@ -106,14 +106,14 @@ namespace OBREZA
             }
 
             if( target != null && ability != null && ability.IsReady == true ) {
-               FaceArcher( target );
+               FaceWizard( target );
                ability.Activate();
             }
          }
 
       }
 
-      void FaceArcher(Transform lookAtTarget) {
+      void FaceWizard(Transform lookAtTarget) {
          Vector3 newDirection = lookAtTarget.position - transform.position;
          // Flattening y keeps the model upright; LookRotation would tilt it toward targets above
          // or below.
