@@ -38,7 +38,6 @@ public abstract class BattleControllerBase : MonoBehaviour, ITroopSource, IAltar
 	protected JSONNode battleInstance;
 
 	protected List<HeroValuePair> spawnedHeroList = new List<HeroValuePair>();
-	protected List<HeroValuePair> spawnedHeroes { get { return spawnedHeroList; } }
 	protected List<TroopValuePair> spawnedTroops = new List<TroopValuePair>();
 
 	private int buildingCount;

@@ -144,20 +144,18 @@ public class BattleReplayController : BattleControllerBase, IVillageInfoSource, 
 	/// A replay has no troop stock to draw from. Placements come only from recorded events, so
 	/// counts are always zero and consuming always fails.
 	/// </summary>
-	public override int GetTroops(UnitDefinition unitDefiniton) {
-		int count = 0;
-		return count;
+	public override int GetTroops(UnitDefinition unitDefinition) {
+		return 0;
 	}
 
-	public override void SetTroops(UnitDefinition unitDefiniton, int count) {
+	public override void SetTroops(UnitDefinition unitDefinition, int count) {
 	}
 
-	public override bool ConsumeTroops(UnitDefinition unitDefiniton, int count) {
-		bool success = false;
-		return success;
+	public override bool ConsumeTroops(UnitDefinition unitDefinition, int count) {
+		return false;
 	}
 
-	public override int GetTroopLevel(UnitDefinition unitDefintion) {
+	public override int GetTroopLevel(UnitDefinition unitDefinition) {
 		return 1;
 	}
 
@@ -186,13 +184,11 @@ public class BattleReplayController : BattleControllerBase, IVillageInfoSource, 
 	/// empty.
 	/// </summary>
 	public override HeroInstance GetHeroForAltarId(int altarId) {
-		HeroInstance heroInstance = null;
-		return heroInstance;
+		return null;
 	}
 
 	public override List<HeroInstance> GetAltarHeroes() {
-		List<HeroInstance> altarHeroes = new List<HeroInstance>();
-		return altarHeroes;
+		return new List<HeroInstance>();
 	}
 
 	public override bool SetHeroToAltar(int uniqueId, int altarId) {
@@ -222,7 +218,6 @@ public class BattleReplayController : BattleControllerBase, IVillageInfoSource, 
 		JSONNode replayData = JSON.Parse(data.JSON);
 		JSONNode battleInstance = replayData["battleInstance"];
 
-		events = new JSONArray();
 		events = battleInstance["events"].AsArray;
 		battleDuration = battleInstance["duration"].AsFloat;
 		totalGold = battleInstance["gold"].AsFloat;
@@ -349,8 +344,7 @@ public class BattleReplayController : BattleControllerBase, IVillageInfoSource, 
 			Hero newHero = Instantiate(heroPrefab, position, Quaternion.identity) as Hero;
 			newHero.hero = hero;
 			recordHeroes.Add(newHero);
-			GameObject gameObject = newHero.gameObject;
-			Character character = gameObject.GetComponent<Character>();
+			Character character = newHero.gameObject.GetComponent<Character>();
 			character.enabled = true;
 			success = true;
 		}
@@ -410,8 +404,7 @@ public class BattleReplayController : BattleControllerBase, IVillageInfoSource, 
 
 	private GridObject SpawnMapObject(MapObject mapObject) {
 		GridObject newGridObject = null;
-		UnitDatabase unitDatabase = UnitDatabase.instance;
-		UnitDefinition buildingDef = unitDatabase.GetUnitById(mapObject.idString);
+		UnitDefinition buildingDef = UnitDatabase.instance.GetUnitById(mapObject.idString);
 		if(buildingDef)
 		{
 			GameObject newBuilding = Instantiate(buildingDef.prefab, Vector3.zero, Quaternion.identity) as GameObject;

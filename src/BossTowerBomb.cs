@@ -54,7 +54,7 @@ public class BossTowerBomb : BaseBossTowerSkill {
             MasterAudio.PlaySoundAndForget(soundGroup);
         }
 
-        Transform spawned = pool.Spawn(prefabName, transform.position, Quaternion.Euler(new Vector3(90f,0f,0f)));
+        pool.Spawn(prefabName, transform.position, Quaternion.Euler(new Vector3(90f,0f,0f)));
 
         // Targets are found again at impact time, since the list taken in Run may be stale.
         targets = FindTargets();

@@ -42,32 +42,32 @@ public class CostView : MonoBehaviour {
 				if (outline) {
 					switch (type) {
 					case ResourceType.Gold:
-						currencyIcon.spriteName = "mark_kinka_32_s";
+						currencyIcon.spriteName = GameConfig.GoldOutlineIconName;
 						break;
 					case ResourceType.Elixir:
-						currencyIcon.spriteName = "mark_kinokosui_32_s";
+						currencyIcon.spriteName = GameConfig.ElixirOutlineIconName;
 						break;
 					case ResourceType.DarkElixir:
-						currencyIcon.spriteName = "mark_nectar_32_s";
+						currencyIcon.spriteName = GameConfig.DarkElixirOutlineIconName;
 						break;
 					case ResourceType.Gems:
-						currencyIcon.spriteName = "mark_jem_32_s";
+						currencyIcon.spriteName = GameConfig.GemOutlineIconName;
 						break;
 					}
 				}
 				else {
 					switch (type) {
 					case ResourceType.Gold:
-						currencyIcon.spriteName = "mark_kinka_32";
+						currencyIcon.spriteName = GameConfig.GoldIconName;
 						break;
 					case ResourceType.Elixir:
-						currencyIcon.spriteName = "mark_kinokosui_32";
+						currencyIcon.spriteName = GameConfig.ElixirIconName;
 						break;
 					case ResourceType.DarkElixir:
-						currencyIcon.spriteName = "mark_nectar_32";
+						currencyIcon.spriteName = GameConfig.DarkElixirIconName;
 						break;
 					case ResourceType.Gems:
-						currencyIcon.spriteName = "mark_jem_32";
+						currencyIcon.spriteName = GameConfig.GemIconName;
 						break;
 					}
 				}
@@ -94,32 +94,32 @@ public class CostView : MonoBehaviour {
 				if (outline) {
 					switch (type) {
 					case ResourceType.Gold:
-						currencyIcon.spriteName = "mark_kinka_32_s";
+						currencyIcon.spriteName = GameConfig.GoldOutlineIconName;
 						break;
 					case ResourceType.Elixir:
-						currencyIcon.spriteName = "mark_kinokosui_32_s";
+						currencyIcon.spriteName = GameConfig.ElixirOutlineIconName;
 						break;
 					case ResourceType.DarkElixir:
-						currencyIcon.spriteName = "mark_nectar_32_s";
+						currencyIcon.spriteName = GameConfig.DarkElixirOutlineIconName;
 						break;
 					case ResourceType.Gems:
-						currencyIcon.spriteName = "mark_jem_32_s";
+						currencyIcon.spriteName = GameConfig.GemOutlineIconName;
 						break;
 					}
 				}
 				else {
 					switch (type) {
 					case ResourceType.Gold:
-						currencyIcon.spriteName = "mark_kinka_32";
+						currencyIcon.spriteName = GameConfig.GoldIconName;
 						break;
 					case ResourceType.Elixir:
-						currencyIcon.spriteName = "mark_kinokosui_32";
+						currencyIcon.spriteName = GameConfig.ElixirIconName;
 						break;
 					case ResourceType.DarkElixir:
-						currencyIcon.spriteName = "mark_nectar_32";
+						currencyIcon.spriteName = GameConfig.DarkElixirIconName;
 						break;
 					case ResourceType.Gems:
-						currencyIcon.spriteName = "mark_jem_32";
+						currencyIcon.spriteName = GameConfig.GemIconName;
 						break;
 					}
 				}

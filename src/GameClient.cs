@@ -261,7 +261,6 @@ public class GameClient : MonoBehaviour
 		if(!string.IsNullOrEmpty(attribute) && data != null)
 			request.SetEventAttribute(attribute, data);
 		
-		float timestamp = Time.realtimeSinceStartup;
 		// The queue stays closed until this request is answered; the one callback gets errors too,
 		// so a failed send reopens it as well.
 		_instance.canPopQueue = false;

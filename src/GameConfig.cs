@@ -82,13 +82,13 @@ public class GameConfig
 		
 		if(seconds > 0)
 		{
-			float daysLeft = Mathf.FloorToInt((float)seconds / SECONDS_IN_A_DAY);
+			float daysLeft = Mathf.FloorToInt(seconds / SECONDS_IN_A_DAY);
 			seconds -= daysLeft * SECONDS_IN_A_DAY;
 			
-			float hoursLeft = Mathf.FloorToInt((float)seconds / SECONDS_IN_A_HOUR);
+			float hoursLeft = Mathf.FloorToInt(seconds / SECONDS_IN_A_HOUR);
 			seconds -= hoursLeft * SECONDS_IN_A_HOUR;
 			
-			float minutesLeft = Mathf.FloorToInt((float)seconds / SECONDS_IN_A_MINUTE);
+			float minutesLeft = Mathf.FloorToInt(seconds / SECONDS_IN_A_MINUTE);
 			seconds -= minutesLeft * SECONDS_IN_A_MINUTE;
 			
       if(daysLeft > 0)
@@ -118,13 +118,13 @@ public class GameConfig
 		
 		if(seconds > 0 || string.IsNullOrEmpty(zeroString))
 		{
-			float daysLeft = Mathf.FloorToInt((float)seconds / SECONDS_IN_A_DAY);
+			float daysLeft = Mathf.FloorToInt(seconds / SECONDS_IN_A_DAY);
 			seconds -= daysLeft * SECONDS_IN_A_DAY;
 			
-			float hoursLeft = Mathf.FloorToInt((float)seconds / SECONDS_IN_A_HOUR);
+			float hoursLeft = Mathf.FloorToInt(seconds / SECONDS_IN_A_HOUR);
 			seconds -= hoursLeft * SECONDS_IN_A_HOUR;
 			
-			float minutesLeft = Mathf.FloorToInt((float)seconds / SECONDS_IN_A_MINUTE);
+			float minutesLeft = Mathf.FloorToInt(seconds / SECONDS_IN_A_MINUTE);
 			seconds -= minutesLeft * SECONDS_IN_A_MINUTE;
 
 			if(daysLeft > 0)

@@ -123,7 +123,7 @@ public class GameMessageHandler : MonoBehaviour
 	{
 		string type = data.GetString("type").ToLower();
 		// .Value throws if "value" is missing; medals and exp drop any fraction.
-		float value = (float)data.GetFloat("value").Value;
+		float value = data.GetFloat("value").Value;
 		switch (type)
 		{
 		case "gold":

@@ -90,11 +90,11 @@ public class ItemPanel : AnimatedPanel
         // place in the layout.
         if (keys.Length > 0)
         {
-            noItemText.transform.localScale = new Vector3(0f, 0f, 0f);
+            noItemText.transform.localScale = Vector3.zero;
         }
         else
         {
-            noItemText.transform.localScale = new Vector3(1f, 1f, 1f);
+            noItemText.transform.localScale = Vector3.one;
         }
 
         for (int i = 0; i < keys.Length; i++)

@@ -237,8 +237,7 @@ public class LevelLoader : MonoBehaviour
     {
         JSONNode content = json["content"];
 
-        var unitDBASE = content["unitData"].ToString();
-        JSONNode units = JSON.Parse(unitDBASE);
+        JSONNode units = JSON.Parse(content["unitData"].ToString());
 
         UnitDatabase.instance.FromJSON(units);
         Debug.Log("Get Unit Database from server successfully !!!");
@@ -436,8 +435,7 @@ public class LevelLoader : MonoBehaviour
                         continue;
                     }
 
-                    AssetBundle assetBundle = www.assetBundle;
-                    Game.instance.assetBundles.Add(bundle, assetBundle);
+                    Game.instance.assetBundles.Add(bundle, www.assetBundle);
                 }
             }
         }

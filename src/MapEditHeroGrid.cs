@@ -52,22 +52,22 @@ public class MapEditHeroGrid : PanelController, IHandleMessage<MapMessage> {
 	void Populate() {
 		MapEditHeroToggle toggle = null;
 		List<MapEditHeroToggle> toggles = new List<MapEditHeroToggle> (GetComponentsInChildren<MapEditHeroToggle> ());
-		List<CharacterDefinition> currentCharacter;
+		List<CharacterDefinition> characters;
 		if (isLoadTakenoko) {
-			currentCharacter = CharacterDatabase.takenokoInstance.characters;
+			characters = CharacterDatabase.takenokoInstance.characters;
 		} else {
-			currentCharacter = CharacterDatabase.instance.characters;
+			characters = CharacterDatabase.instance.characters;
 		}
 		// Adds toggles until there is one per character. Extra toggles from a longer list are kept
 		// and left stale.
-		for (int i=toggles.Count; i<currentCharacter.Count; ++i) {
+		for (int i=toggles.Count; i<characters.Count; ++i) {
 			toggle = Instantiate(heroToggle) as MapEditHeroToggle;
 			toggle.transform.parent = grid.transform;
 			toggle.transform.localScale = Vector3.one;
 			toggles.Add(toggle);
 		}
 		
-		for (int i=0; i<currentCharacter.Count; ++i) {
+		for (int i=0; i<characters.Count; ++i) {
 			if(i<toggles.Count) {
 				toggle = toggles[i];
 			} else {
@@ -76,15 +76,14 @@ public class MapEditHeroGrid : PanelController, IHandleMessage<MapMessage> {
 				toggle.transform.localScale = Vector3.one;
 			}
 			// A two-digit prefix, for example "03 idString", keeps the order when sorted by name.
-			toggle.name = i.ToString("00") + " " + currentCharacter[i].idString;
+			toggle.name = i.ToString("00") + " " + characters[i].idString;
 			HeroInstance hero = null;
 			if(playerHeroes){
 				
-				List<HeroInstance> list = GameEditorController.instance.map.heroes;
-				foreach (HeroInstance h in list) {
+				foreach (HeroInstance h in GameEditorController.instance.map.heroes) {
 					// A hero already on the map is reused as the same object, so level edits
 					// change the map's own hero.
-					if(h.characterId.Equals(currentCharacter[i].idString)){
+					if(h.characterId.Equals(characters[i].idString)){
 						hero = h;
 						hero.synthCount = 4;
 						toggle.toggle.value = true;
@@ -95,11 +94,11 @@ public class MapEditHeroGrid : PanelController, IHandleMessage<MapMessage> {
 			
 			if(hero == null){
 				hero = new HeroInstance();
-				hero.characterId = currentCharacter[i].idString;
+				hero.characterId = characters[i].idString;
 				hero.level = 1;
 				hero.isTakenoko = isLoadTakenoko;
 				hero.synthCount = 4;
-				toggle.heroName = currentCharacter[i].name;
+				toggle.heroName = characters[i].name;
 				toggle.HideCheck();
 			}
 			// Both new and existing heroes are set to full health with a synthCount of 4.
@@ -132,7 +131,7 @@ public class MapEditHeroGrid : PanelController, IHandleMessage<MapMessage> {
 			bool value = UIToggle.current.value;
 			Map map = GameEditorController.instance.map;
 			if (map) {
-				map.metadata["heroOverride"] = value ? true.ToString() : false.ToString();
+				map.metadata["heroOverride"] = value.ToString();
 			}
 		}
 	}

@@ -16,7 +16,6 @@ public class MapEditHeroToggle : MonoBehaviour {
 	HeroInstance _hero;
 
 	public void HideCheck(){
-		UIToggle toggle = this.toggle;
 		// Hides the check mark image only. The toggle's value is not changed.
 		toggle.activeSprite.alpha = 0f;
 	}

@@ -19,7 +19,7 @@ public class OnlineBattleController : BattleControllerBase
 	
 	private Map _map;
 	
-	private List<OBREZA.TroopValuePair> spawnedTroopList = new List<OBREZA.TroopValuePair>();
+	private List<TroopValuePair> spawnedTroopList = new List<TroopValuePair>();
 	
 	private List<HeroInstance> _heroes = new List<HeroInstance>();
 
@@ -62,15 +62,15 @@ public class OnlineBattleController : BattleControllerBase
 	{
 		get
 		{
-			float com = 0;
+			float exp = 0;
 			foreach (MapObject mapobj in map.mapObjects) 
 			{
 				if (mapobj.idString == "town_hall") 
 				{
-					com = mapobj.level * 100;
+					exp = mapobj.level * 100;
 				}
 			}
-			return com;
+			return exp;
 		}
 	}
 
@@ -80,7 +80,7 @@ public class OnlineBattleController : BattleControllerBase
 		get { return _heroes; }
 	}
 	
-	public override int GetTroops(UnitDefinition unitDefiniton)
+	public override int GetTroops(UnitDefinition unitDefinition)
 	{
 		int count = 0;
 		if (map.metadata != null) {
@@ -88,61 +88,61 @@ public class OnlineBattleController : BattleControllerBase
 		}
 		if (troopOverride)
 		{
-			count = int.Parse(map.metadata[unitDefiniton.idString]);
+			count = int.Parse(map.metadata[unitDefinition.idString]);
 		}
 		else
 		{
-			count = Game.instance.GetTroops(unitDefiniton);
+			count = Game.instance.GetTroops(unitDefinition);
 		}
 		return count;
 	}
 	
-	public override void SetTroops(UnitDefinition unitDefiniton, int count)
+	public override void SetTroops(UnitDefinition unitDefinition, int count)
 	{
 		if (map.metadata != null) {
 			troopOverride = map.metadata.ContainsKey("troopOverride") && bool.Parse(map.metadata["troopOverride"]); 
 		}
 		if (troopOverride)
 		{
-			map.metadata[unitDefiniton.idString] = count.ToString();
+			map.metadata[unitDefinition.idString] = count.ToString();
 		}
 		else
 		{
-			Game.instance.SetTroops(unitDefiniton, count);
+			Game.instance.SetTroops(unitDefinition, count);
 		}
 	}
 	
-	public override bool ConsumeTroops(UnitDefinition unitDefiniton, int count)
+	public override bool ConsumeTroops(UnitDefinition unitDefinition, int count)
 	{
 		bool consumed = false;
 		troopOverride = map.metadata.ContainsKey("troopOverride") && bool.Parse(map.metadata["troopOverride"]);
 		if (troopOverride)
 		{
-			var troopCount = GetTroops(unitDefiniton);
+			var troopCount = GetTroops(unitDefinition);
 			if (count <= troopCount)
 			{
-				SetTroops(unitDefiniton, troopCount - count);
+				SetTroops(unitDefinition, troopCount - count);
 				consumed = true;
 			}
 		}
 		else
 		{
-			consumed = Game.instance.ConsumeTroops(unitDefiniton, count);
+			consumed = Game.instance.ConsumeTroops(unitDefinition, count);
 		}
 		return consumed;
 	}
 	
 	
-	public override int GetTroopLevel(UnitDefinition unitDefintion)
+	public override int GetTroopLevel(UnitDefinition unitDefinition)
 	{
 		if(troopOverride)
 		{
-			string output = unitDefintion.idString + "_level";
-			if (map.metadata.ContainsKey(output))
+			string levelKey = unitDefinition.idString + "_level";
+			if (map.metadata.ContainsKey(levelKey))
 			{
 				try
 				{
-					return int.Parse(map.metadata[output]);
+					return int.Parse(map.metadata[levelKey]);
 				}
 				catch
 				{
@@ -158,7 +158,7 @@ public class OnlineBattleController : BattleControllerBase
 		}
 		else
 		{
-			return Game.instance.GetTroopLevel(unitDefintion);
+			return Game.instance.GetTroopLevel(unitDefinition);
 		}
 	}
 	
@@ -290,13 +290,13 @@ public class OnlineBattleController : BattleControllerBase
 		UpdateBattle();
 
 		// star changed. so send a event to server.
-		if(this.starRating > _star)
+		if(starRating > _star)
 		{
 			Debug.Log("Earn A Star !!!");
-			_star = this.starRating;
+			_star = starRating;
 			var starInfo = new GSRequestData();
 			starInfo.AddString("eventType", "earnStar");
-			starInfo.AddNumber("stars", this.starRating);
+			starInfo.AddNumber("stars", starRating);
 			GameClient.QueueEventRequest("PVP_EVENT", "EVENT_DATA", starInfo);
 		}
 	}
@@ -475,9 +475,9 @@ public class OnlineBattleController : BattleControllerBase
 		endData.AddNumber("darkElixir", totalDarkElixir);
 		endData.AddNumber("damagePercent", damageRate);
 		var jsonSpawnedTroops = new JSONClass();
-		foreach(var kvp in spawnedTroops)
+		foreach(var pair in spawnedTroops)
 		{
-			jsonSpawnedTroops.Add(kvp.troopUnitDefinition.idString, kvp.count.ToString());
+			jsonSpawnedTroops.Add(pair.troopUnitDefinition.idString, pair.count.ToString());
 		}
 		endData.AddString("spawnedTroops", jsonSpawnedTroops.ToString());
 
@@ -536,19 +536,19 @@ public class OnlineBattleController : BattleControllerBase
 
 		var jsonInfernoTowers = new JSONArray();
 
-		foreach(var i in listXBows)
+		foreach(var xBow in listXBows)
 		{
 			JSONClass jxbMap = new JSONClass();
-			jxbMap.Add("uniqueId", new JSONData(i.gridObject.mapObject.uniqueId));
-			jxbMap.Add("ammoLeft", new JSONData(i.rounds));
+			jxbMap.Add("uniqueId", new JSONData(xBow.gridObject.mapObject.uniqueId));
+			jxbMap.Add("ammoLeft", new JSONData(xBow.rounds));
 			jsonXBows.Add(jxbMap);
 		}
 
-		foreach(var i in listInfernoTowers)
+		foreach(var infernoTower in listInfernoTowers)
 		{
 			JSONClass jInfernoMap = new JSONClass();
-			jInfernoMap.Add("uniqueId", new JSONData(i.gridObject.mapObject.uniqueId));
-			jInfernoMap.Add("ammoLeft", new JSONData(i.rounds));
+			jInfernoMap.Add("uniqueId", new JSONData(infernoTower.gridObject.mapObject.uniqueId));
+			jInfernoMap.Add("ammoLeft", new JSONData(infernoTower.rounds));
 			jsonInfernoTowers.Add(jInfernoMap);
 		}
 		
@@ -557,7 +557,7 @@ public class OnlineBattleController : BattleControllerBase
 
 		var jsonSpawnedHeroes = new JSONArray();
 
-		foreach(var hero in spawnedHeroes)
+		foreach(var hero in spawnedHeroList)
 		{
 			JSONClass jsonHero = new JSONClass();
 			jsonHero.Add("uniqueId", new JSONData(hero.hero.uniqueId));
@@ -769,14 +769,14 @@ public class OnlineBattleController : BattleControllerBase
 			GameClient.QueueEventRequest ("REMOVE_DONATED_HERO", "EVENT_DATA", data);
 		}
 
-		var data2 = new GSRequestData();
-		data2.AddString("eventType", "spawnedHero");
-		data2.AddNumber("hero", hero.hero.uniqueId);
-		data2.AddString ("characterId", hero.hero.characterId); 
-		data2.AddNumber("level", hero.hero.level);
-		data2.AddNumber("time", battleDuration);
-		data2.AddNumber("x", pt.x);
-		data2.AddNumber("y", pt.z);
-		GameClient.QueueEventRequest("PVP_EVENT", "EVENT_DATA", data2);
+		var spawnInfo = new GSRequestData();
+		spawnInfo.AddString("eventType", "spawnedHero");
+		spawnInfo.AddNumber("hero", hero.hero.uniqueId);
+		spawnInfo.AddString ("characterId", hero.hero.characterId); 
+		spawnInfo.AddNumber("level", hero.hero.level);
+		spawnInfo.AddNumber("time", battleDuration);
+		spawnInfo.AddNumber("x", pt.x);
+		spawnInfo.AddNumber("y", pt.z);
+		GameClient.QueueEventRequest("PVP_EVENT", "EVENT_DATA", spawnInfo);
 	}
 }

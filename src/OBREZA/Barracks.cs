@@ -36,7 +36,7 @@ namespace OBREZA
 
         private Transform boostEffect = null;
         private bool finishingTroop = false;
-        private int dequeingTroopCount = 0;
+        private int dequeuingTroopCount = 0;
 
         private bool attackMode = false;
 
@@ -113,7 +113,7 @@ namespace OBREZA
                     // the item, it stays at or above its required time and is not advanced.
                     if (first.time >= first.timeRequired)
                     {
-                        if (!finishingTroop && dequeingTroopCount == 0)
+                        if (!finishingTroop && dequeuingTroopCount == 0)
                             FinishTroop(first);
 
                         // Passing null keeps the boost countdown and effect ticking without adding
@@ -138,7 +138,7 @@ namespace OBREZA
             get
             {
                 // Training pauses while the building is under construction or has no map object.
-                return (bool)mapObject && !mapObject.underConstruction;
+                return mapObject && !mapObject.underConstruction;
             }
         }
 
@@ -351,8 +351,7 @@ namespace OBREZA
         {
             int level = Game.instance.GetTroopLevel(unitDefinition);
             // Levels are 1-based, while the array is 0-based.
-            float timeRequired = unitDefinition.levels[level - 1].time;
-            return timeRequired;
+            return unitDefinition.levels[level - 1].time;
         }
         
         public TrainingQueueItem PeekTroopQueue()
@@ -433,7 +432,7 @@ namespace OBREZA
             requestData.AddNumber("uniqueId", mapObject.uniqueId);
             requestData.AddString("troopType", troopType);
             // Resources and the local queue change before the server replies. On error, an alert
-            // is shown, the charge is refunded and the unit taken off the queue again.
+            // is shown, the charge is countDecremented and the unit taken off the queue again.
             GameClient.SendEventRequest(
                 "ENQUEUE_TROOP", "ENQUEUE_TROOP_DATA", requestData,
                 delegate(LogEventResponse response) {
@@ -518,14 +517,14 @@ namespace OBREZA
             if (!trainingQueue.Contains(queueItem))
                 return;
             
-            bool refunded = false;
+            bool countDecremented = false;
             
             // A stack is decremented at once, and the change is undone if the server rejects it. A
             // single unit is removed only after the server confirms.
             if (queueItem.count > 1)
             {
                 queueItem.count--;
-                refunded = true;
+                countDecremented = true;
             }
             else if ((trainingQueue.First.Value == queueItem) && finishingTroop && CanReleaseFirstTroop())
             {
@@ -536,7 +535,7 @@ namespace OBREZA
             
             // While any dequeue is pending, Update holds back FinishTroop so the two requests do
             // not race on the same item.
-            dequeingTroopCount++;
+            dequeuingTroopCount++;
             
             string troopType = queueItem.troopUnitDefinition.idString;
             float tStart = Time.realtimeSinceStartup;
@@ -550,12 +549,12 @@ namespace OBREZA
                     RefundForTroop(unitDefinition);
                     // Removes the item only if nothing else has changed its count while the
                     // request was in flight.
-                    if (!refunded && queueItem.count == 1)
+                    if (!countDecremented && queueItem.count == 1)
                     {
                         trainingQueue.Remove(queueItem);
                     }
                     
-                    dequeingTroopCount--;
+                    dequeuingTroopCount--;
                     
                     if (OnQueueUpdated != null)
                         OnQueueUpdated(this);
@@ -564,7 +563,7 @@ namespace OBREZA
                     if (queueItem == null)
                         return;
                     
-                    string errorMessage = ((GSData)errorResponse.Errors.GetObject("error")).GetString("errorMessage");
+                    string errorMessage = errorResponse.Errors.GetObject("error").GetString("errorMessage");
                     // The server reports no such troop, so the local entry is dropped to match it.
                     if (errorMessage.Equals("barracks_no_troop_in_queue"))
                     {
@@ -574,14 +573,14 @@ namespace OBREZA
                         if (OnQueueUpdated != null)
                             OnQueueUpdated(this);
                     }
-                    else if (refunded)
+                    else if (countDecremented)
                     {
                         // Restores the optimistic decrement after any other error.
                         queueItem.count++;
                     }
                     
-                    dequeingTroopCount--;
-                }, !refunded);
+                    dequeuingTroopCount--;
+                }, !countDecremented);
         }
         
         public bool ChargeForTroop(UnitDefinition troopUnitDefinition)
@@ -599,9 +598,8 @@ namespace OBREZA
 
         public void FinishTrainingNow()
         {
-            int uniqueId = mapObject.uniqueId;
             GSRequestData requestData = new GSRequestData();
-            requestData.AddNumber("uniqueId", uniqueId);
+            requestData.AddNumber("uniqueId", mapObject.uniqueId);
             GameClient.SendEventRequest(
                 "FINISH_TROOP_NOW", "EVENT_DATA", requestData,
                 delegate(LogEventResponse response) {
@@ -609,7 +607,7 @@ namespace OBREZA
 
 					// The server's troop data replaces local counts, and the whole queue is
 					// cleared at once.
-					Game.instance.SyncTroops((GSData)response.ScriptData);
+					Game.instance.SyncTroops(response.ScriptData);
                     trainingQueue.Clear();
 
                     GameController.instance.SpawnUpdatedTroops();
@@ -630,9 +628,8 @@ namespace OBREZA
 
         public void Boost()
         {
-            int uniqueId = mapObject.uniqueId;
             GSRequestData requestData = new GSRequestData();
-            requestData.AddNumber("uniqueId", uniqueId);
+            requestData.AddNumber("uniqueId", mapObject.uniqueId);
             GameClient.SendEventRequest(
                 "BARRACKS_BOOST", "EVENT_DATA", requestData,
                 delegate(LogEventResponse response) {

@@ -63,11 +63,9 @@ namespace OBREZA
 
       public int level{
          get{
-            int level = 
-               gridObject.mapObject 
+            return gridObject.mapObject 
                      ? gridObject.mapObject.level
                      : 1;
-            return level;
          }
       }
 
