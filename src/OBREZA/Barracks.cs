@@ -432,7 +432,7 @@ namespace OBREZA
             requestData.AddNumber("uniqueId", mapObject.uniqueId);
             requestData.AddString("troopType", troopType);
             // Resources and the local queue change before the server replies. On error, an alert
-            // is shown, the charge is countDecremented and the unit taken off the queue again.
+            // is shown, the charge is refunded and the unit taken off the queue again.
             GameClient.SendEventRequest(
                 "ENQUEUE_TROOP", "ENQUEUE_TROOP_DATA", requestData,
                 delegate(LogEventResponse response) {
